@@ -1,0 +1,9 @@
+namespace Gravity.DOB
+{
+    /// <summary>
+    /// Holds no data.
+    /// </summary>
+    public class Account
+    {
+    }
+}

@@ -1,0 +1,5 @@
+using Lidgren.Network;
+
+namespace Gravity.DOB
+{
+}

@@ -1,0 +1,9 @@
+using Gravity.DOB;
+using UnityEngine;
+
+/// <summary>
+/// Node data that can be serialised to JSON.
+/// </summary>
+public interface INodeMetadata {
+    string GetJson();
+}

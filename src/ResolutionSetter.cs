@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Awake is empty, so attaching this component changes nothing at runtime.
+/// </summary>
+public class ResolutionSetter : MonoBehaviour
+{
+    void Awake()
+    {
+    }
+}
