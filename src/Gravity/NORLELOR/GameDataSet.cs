@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace Gravity.NORLELOR
+namespace Gravity.DOB
 {
     /// <summary>
     /// Process-wide table of game configuration. Call Init once before any lookup, because every
