@@ -230,7 +230,7 @@ public class AdvertisementViewModel:BindableMonoBehaviour
                 InstanceManager.Instance.toast.ShowGeneralText(str);
             }
 			//Ad network not Reachable
-		}else if (result == ViewAdResult.Success){
+		}else if (result == ViewAdResult.Finished){
             //Uodate the view count and time left before next reset
             if (UpdateAdvertismentState != null) {
                 // The state is refreshed before the reward is shown, so the view counts are

@@ -301,7 +301,7 @@ public class AvaterViewModel : BindableMonoBehaviour
 		const string AdCharacterPrefix = "Avater_SnowMan";
 
 		// Only ad categories named after the ad character refresh the double-pay state.
-		if (result ==  ViewAdResult.OK
+		if (result ==  ViewAdResult.Finished
 			&& replyMsg.Category.ToString().StartsWith(AdCharacterPrefix))
         {
 			NotifyPropertyChanged ("EnableDoublePay");
@@ -310,7 +310,7 @@ public class AvaterViewModel : BindableMonoBehaviour
 
     private void Instance_ReplySetTutorialFlagEvent(TutorialResult result, uint flag)
     {
-        if (result == TutorialResult.OK)
+        if (result == TutorialResult.Success)
         {
             tutorialState = flag;
             // The red point for the character tutorial is removed once the server confirms its bit
@@ -454,7 +454,7 @@ public class AvaterViewModel : BindableMonoBehaviour
         {
             return;
         }
-        if (result != InventoryResult.OK)
+        if (result != InventoryResult.Success)
         {
             return;
         }
@@ -466,7 +466,7 @@ public class AvaterViewModel : BindableMonoBehaviour
 
     void OnReplySelectCharacterEvent(SelectionResult result)
     {
-        if (result != SelectionResult.OK)
+        if (result != SelectionResult.Success)
         {
             return;
         }

@@ -53,7 +53,7 @@ public class ChapterViewModel : BindableMonoBehaviour
 				if (selectedItem.IsLockChapter && selectedItem.UnlockState == LevelUnlockState.Unlock)
 				{
                     InstanceManager.Instance.eventSystem.SetActive(false);
-                    selectedItem.UnlockEvent(true);
+                    selectedItem.UnlockEvent.Invoke(true);
 				}
 			}
 		}
@@ -576,7 +576,7 @@ public class ChapterViewModel : BindableMonoBehaviour
 	{
 		// Only fully locked chapters can be bought; chapters pending their unlock animation or
 		// already unlocked are skipped.
-		if(selectedItem.UnlockState != LevelUnlockState.Lock)
+		if(selectedItem.UnlockState != LevelUnlockState.Locked)
 		{
 			return;
 		}
@@ -586,7 +586,7 @@ public class ChapterViewModel : BindableMonoBehaviour
 
 	void MoneyUnlockAction()
 	{
-		if (selectedItem.UnlockState != LevelUnlockState.Lock)
+		if (selectedItem.UnlockState != LevelUnlockState.Locked)
 		{
 			return;
 		}
@@ -601,7 +601,7 @@ public class ChapterViewModel : BindableMonoBehaviour
 		if (markNewChapterUnlocked)
 		{
             InstanceManager.Instance.eventSystem.SetActive(false);
-            selectedItem.UnlockEvent(true);
+            selectedItem.UnlockEvent.Invoke(true);
 		}
 	}
 

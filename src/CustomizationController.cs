@@ -125,7 +125,7 @@ public class CustomizationController : MonoBehaviour
 
 		if(!ignoreFx)
 		{
-			ParticleSystemPlayHelper.PlayFx(changeFx);
+			ParticleSystemPlayHelper.PlayFx(changeFx, true);
 		}
 	}
 

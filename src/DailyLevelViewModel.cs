@@ -223,7 +223,7 @@ public class DailyLevelViewModel : BindableMonoBehaviour
         bool complete = false;
         foreach (DailyLevelItemModel model in gsm.DailyLevelItems)
         {
-            if (model.NestMissionMsg.State != MissionState.Uncomplete)
+            if (model.NestMissionMsg.State != MissionState.Uncompleted)
             {
                 complete = true;
             }

@@ -279,7 +279,7 @@ public class DailyMissionsViewModel : BindableMonoBehaviour
             string msg = Localization.Instance.Get(1094);
             InstanceManager.Instance.toast.ShowGeneralText(msg);
         }
-        else if (result == MissionResult.Normal)
+        else if (result == MissionResult.Success)
         {
             NewCollectItemViewModel newItemView = NewCollectItemViewModel.Instance;
             RewardItemModel awardItem = activityMission.NestRewardItemModel;
@@ -289,7 +289,7 @@ public class DailyMissionsViewModel : BindableMonoBehaviour
 
     void OnReplyClaimDailyMissionRewardEvent(MissionResult result)
     {
-        if (result != MissionResult.Normal)
+        if (result != MissionResult.Success)
         {
             return;
         }
@@ -331,7 +331,7 @@ public class DailyMissionsViewModel : BindableMonoBehaviour
             this.StopTimeout();
             return;
         }
-        if (result != MissionResult.Normal)
+        if (result != MissionResult.Success)
         {
             return;
         }

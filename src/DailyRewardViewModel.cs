@@ -211,7 +211,7 @@ public class DailyRewardViewModel : BindableMonoBehaviour
             }
             return;
         }
-        if (result != MissionResult.Normal)
+        if (result != MissionResult.Success)
         {
             return;
         }

@@ -12,7 +12,7 @@ public class FacebookViewModel : BindableMonoBehaviour
     private const string BindName = "FacebookViewModel";
 
     private FacebookStateMessage facebookStateMsg;
-    private Gravity.Timer timer;
+    private Timer timer;
     private RewardItemModel shareRewardItem;
     private RewardItemModel inviteRewardItem;
     private string inviteCountDown;

@@ -226,7 +226,7 @@ public class GachaboxViewModel : BindableMonoBehaviour
 
     void OnReplyOpenGachaboxEvent(GachaboxResult result, GachaboxReplyMessage replyMsg)
     {
-        if (result != GachaboxResult.Normal)
+        if (result != GachaboxResult.Success)
         {
             return;
         }

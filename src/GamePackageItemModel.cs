@@ -75,7 +75,7 @@ public class GamePackageItemModel : ShopItemModel
 		// A package with null Data gets an empty reward list.
 		if (nestPackageItemData.Data != null)
 		{
-			Reward[] data = nestPackageItemData.Data;
+			Reward[] data = nestPackageItemData.Data.ToArray();
 			foreach (Reward reward in data)
 			{
 				RewardItemModel rewardItemModel = new RewardItemModel();

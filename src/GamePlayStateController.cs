@@ -1785,9 +1785,9 @@ public class GamePlayStateController : BindableMonoBehaviour
                     // Partial progress rounds up; for example, 2.3 is sent as 3.
                     endMessage.valueDictionary.Add(pair.Key, Mathf.CeilToInt(pair.Value.CurrentDoneProgress));
                 }
-                // Only card levels report as story levels; every other type reports through the
+                // Story levels report through the story end; every other type reports through the
                 // daily end.
-                if (EndlessLevelDataContainer.Instance.levelType == LevelType.CardLevel)
+                if (EndlessLevelDataContainer.Instance.levelType == LevelType.NormalLevel)
                 {
                     service.EndStoryLevel(endMessage);
                 }
@@ -2119,7 +2119,8 @@ public class GamePlayStateController : BindableMonoBehaviour
     {
         TargetUnCompleted,
         DownCliff,
-        CollidePitfall
+        CollidePitfall,
+        StepOut
     }
     #endregion
 

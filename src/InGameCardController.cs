@@ -431,7 +431,7 @@ public class InGameCardController : BindableMonoBehaviour
         {
             return;
         }
-		if (result != ViewAdResult.Success)
+		if (result != ViewAdResult.Finished)
         {
             return;
         }
@@ -617,7 +617,7 @@ public class InGameCardController : BindableMonoBehaviour
         // false. With no items at all it returns false, so the next daily level is requested.
         foreach (var item in gameStateManager.DailyLevelItems)
         {
-            if (item.NestMissionMsg.State != MissionState.Active)
+            if (item.NestMissionMsg.State != MissionState.Uncompleted)
             {
                 hasMission = true;
             }
@@ -866,7 +866,7 @@ public class InGameCardController : BindableMonoBehaviour
 
         starRewards = normalRewards; 
         mask.SetActive(true);
-        if (EndlessLevelDataContainer.Instance.levelType == LevelType.Story)
+        if (EndlessLevelDataContainer.Instance.levelType == LevelType.NormalLevel)
         {
             stars = normalStars;
             normalModeRoot.SetActive(true);
@@ -1063,7 +1063,7 @@ public class InGameCardController : BindableMonoBehaviour
             // played.
             if (timer.NormalizedExceed(config.fxPoint) && !config.fx.gameObject.activeSelf)
             {
-                ParticleSystemPlayHelper.PlayFx(config.fx);
+                ParticleSystemPlayHelper.PlayFx(config.fx, true);
             }
             if (timer.NormalizedExceed(config.changeIconPoint) && !iconChanged)
             {

@@ -149,7 +149,7 @@ public class InGameCollectItemController : BindableMonoBehaviour
 
     private static InGameCollectItemController instance;
 
-    private LevelStarNumber previousState = LevelStarNumber.Zero;
+    private LevelStarNumber previousState = LevelStarNumber.None;
     public static InGameCollectItemController Instance
     {
         get

@@ -221,7 +221,7 @@ public class InGameShopViewModel : BindableMonoBehaviour
         if (arg2.Category == AdCategory.NativeAd)
             return;
 
-        if (arg1 != ViewAdResult.Sucess)
+        if (arg1 != ViewAdResult.Finished)
         {
             return;
         }
@@ -257,7 +257,7 @@ public class InGameShopViewModel : BindableMonoBehaviour
 
     void OnReplyBuyShopItemEvent(InventoryResult result, int id, string error)
     {
-        if (result != InventoryResult.Sucess)
+        if (result != InventoryResult.Success)
         {
             return;
         }

@@ -104,7 +104,7 @@ public class IntroCartoonController : MonoBehaviour, ITask
 
     void Instance_ReplySetTutorialFlagEvent(TutorialResult result, uint state)
     {
-        if (result == TutorialResult.Sucess)
+        if (result == TutorialResult.Success)
         {
             tutorialState = state;
         }

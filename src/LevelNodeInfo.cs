@@ -225,7 +225,7 @@ public class LevelNodeInfo : BindableObject
     {
         get
         {
-            return nestLevelStateMsg.UnlockState == LevelUnlockState.Lock;
+            return nestLevelStateMsg.UnlockState == LevelUnlockState.Locked;
         }
     }
     /// <summary>

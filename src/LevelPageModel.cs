@@ -280,7 +280,7 @@ public class LevelPageModel : BindableObject, IStoryPage, ICatalogItem
         get
         {
             // True once any card slot at or above Card1 has been collected.
-            return nestState.CardSlotFlag != CardSlotItem.None && nestState.CardSlotFlag >= CardSlotItem.Card1;
+            return nestState.CardSlotFlag != CardSlotItem.None && nestState.CardSlotFlag >= CardSlotItem.SlotA;
         }
     }
 

@@ -126,7 +126,7 @@ public class MainMenuCardController : MonoBehaviour
 
     void Instance_ReplySetTutorialFlagEvent(TutorialResult result, uint flag)
     {
-        if (result == TutorialResult.Ok)
+        if (result == TutorialResult.Success)
         {
             tutorialState = flag;
         }

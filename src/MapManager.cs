@@ -1497,7 +1497,7 @@ public class MapManager : MonoBehaviour
         {
             int rowIndex = i / mapColumnCount;
             int columnIndex = i % mapColumnCount;
-            if (configData.mapConfig[i].layerTerrian == MapTerrainType.Nothing && !configData.mapConfig[i].containsCollect)
+            if (configData.mapConfig[i].layerTerrian == MapTerrainType.None && !configData.mapConfig[i].containsCollect)
                 continue;
             var terrainObject = CreateTerrianBlock(configData.mapConfig[i].layerTerrian, rowIndex, columnIndex);
             StartGoalBlock startGoalBlock = terrainObject ? terrainObject.GetComponent<StartGoalBlock>() : null;

@@ -444,6 +444,11 @@ public class MessageBoxManager : MonoBehaviour
         messageBoxPendingList.Add(new MessageBoxPendingItem(messageBoxName, args, priority));
     }
 
+    public void Open(string messageBoxName)
+    {
+        Open(messageBoxName, new MessageBoxArgs());
+    }
+
     public void Open(string messageBoxName, MessageBoxArgs args)
     {
         var mi = GetMessageBoxItem (messageBoxName);

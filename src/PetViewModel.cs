@@ -104,7 +104,7 @@ public class PetViewModel : BindableMonoBehaviour
     /// </summary>
     private void OnReplySelectPetEvent(SelectionResult result){
 
-        if (result != SelectionResult.OK){
+        if (result != SelectionResult.Success){
             return;
         }
 
@@ -130,7 +130,7 @@ public class PetViewModel : BindableMonoBehaviour
             return;
         }
 
-        if (result != InventoryResult.OK){
+        if (result != InventoryResult.Success){
             return;
         }
 

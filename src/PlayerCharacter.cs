@@ -160,7 +160,7 @@ public class PlayerCharacter : BindableObject
 	{
 		var language = Localization.Instance.Language;
 		// Only CN gets the yuan sign; every other language shows the dollar sign.
-		if (language == Language.CN)
+		if (language == Language.CHS)
 		{
 			return "￥";
 		}

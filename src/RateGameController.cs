@@ -28,7 +28,7 @@ public class RateGameController : MonoBehaviour
 
     private void OnReplySetOperaPlayFlagEvent(LevelResult result)
     {
-        if (result != LevelResult.NoError) return;
+        if (result != LevelResult.Success) return;
         TriggerRateGame();
     }
 

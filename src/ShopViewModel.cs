@@ -161,7 +161,7 @@ public class ShopViewModel : BindableMonoBehaviour
             // A package stays listed only while its category bits are absent from PackageFlag;
             // once bought it is filtered out here and removed live by
             // OnReplyPaymentStatePropertyChanged.
-            if (item.ItemShopType == ShopType.Normal && (message.PaymentState.PackageFlag & item.NestPackageItemData.ItemCategory) == 0)
+            if (item.ItemShopType == ShopType.NormalShop && (message.PaymentState.PackageFlag & item.NestPackageItemData.ItemCategory) == 0)
             {
                 packageItemList.Add(item);
             }
@@ -277,7 +277,7 @@ public class ShopViewModel : BindableMonoBehaviour
     /// </summary>
     private void OnReplyBuyShopItemEvent(InventoryResult result, int id, string error)
     {
-        if (result != InventoryResult.Successful)
+        if (result != InventoryResult.Success)
         {
             return;
         }
@@ -352,7 +352,7 @@ public class ShopViewModel : BindableMonoBehaviour
                 characterPackage = new GamePackageItemModel(item.Key, item.Value, packageItemData);
             }
 
-            if (item.Value.Type == ShopType.Normal)
+            if (item.Value.Type == ShopType.NormalShop)
             {
                 switch (item.Value.Category)
                 {

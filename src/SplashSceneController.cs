@@ -129,7 +129,7 @@ public class SplashSceneController : BindableMonoBehaviour
             var platformFilter = action.platformFilter;
             // Only actions with the Unknown or Test filter are kept; the others are skipped and
             // take no time.
-            if (platformFilter != PlatformType.Unknown && platformFilter != PlatformType.Test) { continue; }
+            if (platformFilter != PlatformType.None && platformFilter != PlatformType.Test) { continue; }
             // Start times are cumulative: durations 2, 3 and 1 give times 0, 2 and 5, and the last
             // action ends at 6.
             action.time = totalTimer;

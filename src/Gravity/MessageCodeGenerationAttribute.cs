@@ -32,7 +32,7 @@ namespace Gravity
 	/// <summary>
 	/// Tells the generator which type to use for a property's value.
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
 	public class MessagePropertyTypeAttribute : Attribute
 	{
 		private Type propertyType;
@@ -48,7 +48,7 @@ namespace Gravity
 		}
 	}
 
-	[AttributeUsage(AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
 	public class MessageSerializableAttribute : Attribute
 	{
 		public MessageSerializableAttribute()

@@ -38,7 +38,7 @@ namespace Gravity.Client
             stateDoc = pre.stateDoc.Clone();
             var endlessDataCache = DataManager.Instance.Load<EndlessDataContainer>("Common/EndlessLevelData");
             // Only the first chapter entry is used; an empty table throws here.
-            var chapterState = new LevelChapterState{LevelChapterID = endlessDataCache.ChapterDataItems[0].ChapterID, LevelChapterStarNumber = 0, UnlockState = LevelUnlockState.Lock};
+            var chapterState = new LevelChapterState{LevelChapterID = endlessDataCache.ChapterDataItems[0].ChapterID, LevelChapterStarNumber = 0, UnlockState = LevelUnlockState.Locked};
             // Dictionary Add throws if the save already holds this chapter, level or mission ID.
             stateDoc.LevelChapterStates.Add(endlessDataCache.ChapterDataItems[0].ChapterID, chapterState);
             foreach(var item in endlessDataCache.LevelDataItems)

@@ -179,7 +179,7 @@ namespace Gravity.DOB
 		/// </summary>
 		public void OnCurrentComplete()
 		{
-			if (State != MissionState.Active)
+			if (State != MissionState.Uncompleted)
 				logger.Warn("Invalid mission state {0}", State);
 
 			State = MissionState.Completed;
@@ -188,7 +188,7 @@ namespace Gravity.DOB
 		}
 		public void OnComplete()
 		{
-			if (State != MissionState.Active)
+			if (State != MissionState.Uncompleted)
 				logger.Warn("Invalid mission state {0}", State);
 
 			State = MissionState.Completed;

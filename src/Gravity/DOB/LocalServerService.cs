@@ -393,7 +393,7 @@ namespace Gravity.DOB
                 }
                 return;
             }
-            else if (result != AdsResult.Finish)
+            else if (result != AdsResult.Finished)
             {
                 clientService.RaiseReplyViewAdEvent(ViewAdResult.Failed, replyMessage);
                 return;
@@ -973,7 +973,7 @@ namespace Gravity.DOB
         {
             var productData = gameData.GetProductData(product.productID);
             var orderType = productData.itemRef.category;
-            if (orderType == ProductDataRef.Category.Shop)
+            if (orderType == ProductDataRef.Category.ShopItem)
             {
                 this.LocalAddShopItem(productData.itemRef.itemID);
             }
@@ -995,7 +995,7 @@ namespace Gravity.DOB
         {
             var productData = gameData.GetProductData(product.productID);
             var orderType = productData.itemRef.category;
-            if (orderType == ProductDataRef.Category.Shop)
+            if (orderType == ProductDataRef.Category.ShopItem)
             {
                 clientService.RaiseReplyBuyShopItemEvent(InventoryResult.PurchaseFailed,
                     productData.itemRef.itemID, error);
@@ -1022,7 +1022,7 @@ namespace Gravity.DOB
             var productData = gameData.GetProductData(product.productID);
             var orderType = productData.itemRef.category;
             AnalyticsManager.Instance.Pay(product.productID, productData.itemRef.category.ToString(), product.productID, 1);
-            if (orderType == ProductDataRef.Category.Shop)
+            if (orderType == ProductDataRef.Category.ShopItem)
             {
                 this.LocalAddShopItem(productData.itemRef.itemID);
                 clientService.RaiseReplyBuyShopItemEvent(InventoryResult.Success,
@@ -1481,7 +1481,7 @@ namespace Gravity.DOB
                 clientService.RaiseReplyUnlockLevelPageEvent(LevelResult.InvalidPageID);
                 return;
             }
-            if (pageState.UnlockState != PageUnlockState.Locked)
+            if (pageState.UnlockState != PageUnlockState.Lock)
             {
                 clientService.RaiseReplyUnlockLevelPageEvent(LevelResult.ALreadyUnlockPage);
                 return;
@@ -1534,7 +1534,7 @@ namespace Gravity.DOB
                 clientService.RaiseReplyClaimLevelPageRewardEvent(LevelResult.InvalidPageID);
                 return;
             }
-            if (pageState.UnlockState == PageUnlockState.Locked)
+            if (pageState.UnlockState == PageUnlockState.Lock)
             {
                 clientService.RaiseReplyClaimLevelPageRewardEvent(LevelResult.ALreadyUnlockPage);
                 return;
@@ -1585,7 +1585,7 @@ namespace Gravity.DOB
                 return;
             }
             LevelPageState pageState = state.GetLevelPageState(levelData.PageID);
-            if (pageState.UnlockState == PageUnlockState.Locked)
+            if (pageState.UnlockState == PageUnlockState.Lock)
             {
                 clientService.RaiseReplyUnlockLevelEvent(LevelResult.InvalidLevelID);
                 return;
@@ -1623,7 +1623,7 @@ namespace Gravity.DOB
                     clientService.RaiseReplyUnlockLevelEvent(LevelResult.PlayAdNotReady);
                     return;
                 }
-                if (result != AdsResult.Finish)
+                if (result != AdsResult.Finished)
                 {
                     clientService.RaiseReplyUnlockLevelEvent(LevelResult.PlayAdUnlockFailed);
                     return;
@@ -1664,7 +1664,7 @@ namespace Gravity.DOB
                 return;
             }
             LevelPageState pageState = state.GetLevelPageState(levelData.PageID);
-            if (pageState.UnlockState == PageUnlockState.Locked)
+            if (pageState.UnlockState == PageUnlockState.Lock)
             {
                 clientService.RaiseReplyUnlockLevelEvent(LevelResult.InvalidLevelID);
                 return;
@@ -2021,7 +2021,7 @@ namespace Gravity.DOB
                             MissionResult.AdsFailed, type);
                         return;
                     }
-                    if (result != AdsResult.Finish)
+                    if (result != AdsResult.Finished)
                     {
                         clientService.RaiseReplyClaimDailyRewardEvent(
                             MissionResult.UncompletedMission, type);
@@ -2164,7 +2164,7 @@ namespace Gravity.DOB
                 var _ads = AdvertisementManager.Instance;
                 _ads.Show(item.AdGroupItemID, AdsType.RewardedVideo, (result) =>
                 {
-                    if (result != AdsResult.Finish)
+                    if (result != AdsResult.Finished)
                     {
                         clientService.RaiseReplyClaimDailyLevelEvent(
                             MissionResult.AdsFailed);
@@ -3203,7 +3203,7 @@ namespace Gravity.DOB
                         MissionResult.AdsFailed);
                     return;
                 }
-                if (result != AdsResult.Finish)
+                if (result != AdsResult.Finished)
                 {
                     clientService.RaiseReplyRefreshDailyMissionEvent(
                         MissionResult.UncompletedMission);
@@ -3610,7 +3610,7 @@ namespace Gravity.DOB
             SyncInventory();
             SyncPlayer();
             SyncState();
-            AnalyticsManager.Instance.Buy(itemData.ItemRef.ItemID, 1, itemData.Price);
+            AnalyticsManager.Instance.Buy(itemData.ItemRef.ItemID, 1, (double)itemData.Price);
         }
 
         private void BuyAdsPowerUpItem()
@@ -3649,7 +3649,7 @@ namespace Gravity.DOB
             }
 
             this.AddItem(itemData.ItemRef);
-            AnalyticsManager.Instance.Buy(itemData.ItemRef.ItemID + "_AD", 1, itemData.Price);
+            AnalyticsManager.Instance.Buy(itemData.ItemRef.ItemID + "_AD", 1, (double)itemData.Price);
             HintItemData hintItemData
                     = gameData.GetHintItemData(itemData.ItemRef.ItemID);
             if(hintItemData != null)
@@ -4356,7 +4356,7 @@ namespace Gravity.DOB
                 return;
             }
             LevelPageState pageState = state.LevelPageStates[pageData.PageID];
-            if (pageState.UnlockState != PageUnlockState.Locked)
+            if (pageState.UnlockState != PageUnlockState.Lock)
             {
                 return;
             }
@@ -4396,7 +4396,7 @@ namespace Gravity.DOB
                 return;
             }
             LevelPageState pageState = state.GetLevelPageState(levelData.PageID);
-            if (pageState.UnlockState == PageUnlockState.Locked)
+            if (pageState.UnlockState == PageUnlockState.Lock)
             {
                 return;
             }

@@ -140,7 +140,7 @@ namespace Gravity.DOB
 		/// </summary>
 		public void OnComplete()
 		{
-			if (State != MissionState.Active)
+			if (State != MissionState.Uncompleted)
 				logger.Warn("Invalid mission state {0}", State);
 
 			State = MissionState.Completed;

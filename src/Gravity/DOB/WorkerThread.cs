@@ -39,6 +39,7 @@ namespace Gravity.DOB
 			if (enableDebug)
 				Debug.Log("Stop BackgroundWorker");
 			quitEvent.Set();
+			workThread.Join();
 		}
 
 		public void DoWork()
@@ -56,11 +57,9 @@ namespace Gravity.DOB
 			var events = new WaitHandle[2] { runEvent, quitEvent };
 			while (true)
 			{
-				WaitHandle.WaitAny(events);
-
-				// Quit is checked after every wake-up, so a pending run request is dropped once
-				// Stop has been called.
-				if (quitEvent.WaitOne(0))
+				// WaitAny reports the run request first, so a pending run still happens after Stop
+				// has been called, and Stop waits for it.
+				if (WaitHandle.WaitAny(events) == 1)
 				{
 					break;
 				}

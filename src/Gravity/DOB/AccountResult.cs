@@ -1,0 +1,7 @@
+namespace Gravity.DOB
+{
+    public enum AccountResult
+    {
+        Valid,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Gravity.DOB
+{
+    public enum AchievementState
+    {
+        Active,
+        Completed,
+    }
+}

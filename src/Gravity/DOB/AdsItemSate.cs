@@ -1,0 +1,10 @@
+namespace Gravity.DOB
+{
+    public enum AdsItemSate
+    {
+        Normal,
+        CountDown,
+        CountDownComplete,
+        Finish,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Gravity.DOB
+{
+    public enum ClaimDailyRewardType
+    {
+        Normal,
+        Ads,
+        AdsDelay,
+    }
+}

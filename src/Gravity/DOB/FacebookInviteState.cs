@@ -1,0 +1,8 @@
+namespace Gravity.DOB
+{
+    public enum FacebookInviteState
+    {
+        Normal,
+        CountDown,
+    }
+}

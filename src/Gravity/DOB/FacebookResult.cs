@@ -1,0 +1,9 @@
+namespace Gravity.DOB
+{
+    public enum FacebookResult
+    {
+        Success,
+        Failed,
+        Cancel,
+    }
+}

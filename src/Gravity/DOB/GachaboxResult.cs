@@ -1,0 +1,12 @@
+namespace Gravity.DOB
+{
+    public enum GachaboxResult
+    {
+        Success,
+        InvalidGachaboxType,
+        InvalidAmount,
+        InvalidItemID,
+        NotEnoughGold,
+        NotEnoughRuble,
+    }
+}

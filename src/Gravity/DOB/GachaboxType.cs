@@ -1,0 +1,8 @@
+namespace Gravity.DOB
+{
+    public enum GachaboxType
+    {
+        NormalA = 0,
+        NormalB = 1,
+    }
+}

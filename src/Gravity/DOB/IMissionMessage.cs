@@ -1,0 +1,9 @@
+namespace Gravity.DOB
+{
+    public interface IMissionMessage
+    {
+        int MissionID { get; set; }
+        int CurrentValue { get; set; }
+        MissionState State { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Gravity.DOB
+{
+    /// <summary>
+    /// Marks an inventory item.
+    /// </summary>
+    public interface INetworkObject
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Gravity.DOB
+{
+    public enum InventoryResult
+    {
+        Success,
+        InvalidItemID,
+        InvalidItemType,
+        InvalidPayment,
+        AlreadyBought,
+        NotEnoughGold,
+        NotEnoughRuble,
+        PurchaseFailed,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Gravity.DOB
+{
+    public enum LadderTournamentResult
+    {
+    }
+}

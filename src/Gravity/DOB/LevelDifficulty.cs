@@ -1,0 +1,9 @@
+namespace Gravity.DOB
+{
+    /// <summary>
+    /// No member is named in code; the data gives the values as integers.
+    /// </summary>
+    public enum LevelDifficulty
+    {
+    }
+}

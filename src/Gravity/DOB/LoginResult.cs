@@ -1,0 +1,8 @@
+namespace Gravity.DOB
+{
+    public enum LoginResult
+    {
+        Success,
+        InvalidUsername,
+    }
+}

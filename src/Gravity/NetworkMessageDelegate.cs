@@ -1,0 +1,6 @@
+using Lidgren.Network;
+
+namespace Gravity
+{
+    public delegate void NetworkMessageDelegate(NetIncomingMessage message);
+}

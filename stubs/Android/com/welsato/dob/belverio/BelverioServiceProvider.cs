@@ -1,0 +1,50 @@
+// Stands in for the Java SDK class com.welsato.dob.belverio.BelverioServiceProvider (Facebook and support pages):
+// Facebook sign-in succeeds at once for a local user, an invite or a share is reported done, the pages open nothing.
+// Answers go to BelverioServiceProvider.NotifyCallback.
+using com.unity3d.player;
+using Newtonsoft.Json;
+
+namespace com.welsato.dob.belverio
+{
+    public class BelverioServiceProvider
+    {
+        private static readonly BelverioServiceProvider instance = new BelverioServiceProvider();
+
+        public static BelverioServiceProvider GetInstance()
+        {
+            return instance;
+        }
+
+        public void FacebookLogin()
+        {
+            Notify("OnFacebookLogin", JsonConvert.SerializeObject(new { name = "Local User", avaterUrl = "local-user-avatar.png" }));
+        }
+
+        public void FacebookInvite(string imageUrl)
+        {
+            Notify("OnFacebookInvite", "true");
+        }
+
+        public void FacebookShare(string title, string desc, string imageUrl)
+        {
+            Notify("OnFacebookShare", "true");
+        }
+
+        public void OpenFAQ()
+        {
+        }
+
+        public void OpenFeedback()
+        {
+        }
+
+        public void OpenFacebookPage()
+        {
+        }
+
+        private static void Notify(string method, string args)
+        {
+            UnityPlayer.UnitySendMessage("BelverioServiceProvider", "NotifyCallback", JsonConvert.SerializeObject(new { method, args }));
+        }
+    }
+}
