@@ -433,8 +433,8 @@ public class MainCharacter : BindableMonoBehaviour, IMoveOwner {
                 break;
             // No valid next block means the character walks off the board and fails.
             case Direction.None:
-                hsm.ChangeState("DeadState");
                 GamePlayStateController.Instance.failMode = GamePlayStateController.FailMode.DownCliff;
+                hsm.ChangeState("DeadState");
                 break;
         }
     }
@@ -499,8 +499,8 @@ public class MainCharacter : BindableMonoBehaviour, IMoveOwner {
     }
 
     public void CollidePitfall() {
-        hsm.ChangeState("DeadState");
         GamePlayStateController.Instance.failMode = GamePlayStateController.FailMode.CollidePitfall;
+        hsm.ChangeState("DeadState");
     }
 
     class WaitState : State<MainCharacter> {

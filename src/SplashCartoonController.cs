@@ -28,7 +28,7 @@ public class SplashCartoonController : MonoBehaviour
 
     private class RotateBookState : State<SplashCartoonController>
     {
-        private readonly Timer timer;
+        private Timer timer;
 
         public RotateBookState(SplashCartoonController owner, HierarchicalStateMachine hsm)
         : base(owner, hsm)
@@ -70,7 +70,7 @@ public class SplashCartoonController : MonoBehaviour
 
     private class ShowBookState : State<SplashCartoonController>
     {
-        private readonly Timer timer;
+        private Timer timer;
 
         public ShowBookState(SplashCartoonController owner, HierarchicalStateMachine hsm)
         : base(owner, hsm)
@@ -111,7 +111,7 @@ public class SplashCartoonController : MonoBehaviour
 
     private class PlayerPopState : State<SplashCartoonController>
     {
-        private readonly Timer timer;
+        private Timer timer;
 
         public PlayerPopState(SplashCartoonController owner, HierarchicalStateMachine hsm)
         : base(owner, hsm)
@@ -146,7 +146,7 @@ public class SplashCartoonController : MonoBehaviour
 
     private class PlayerNormalState : State<SplashCartoonController>
     {
-        private readonly Timer timer;
+        private Timer timer;
         /// <summary>
         /// This flag is never reset, and state instances last as long as the machine. So this
         /// entry's objects and fx fire only on the first pass.
@@ -194,7 +194,7 @@ public class SplashCartoonController : MonoBehaviour
 
     private class ButtonClickState : State<SplashCartoonController>
     {
-        private readonly Timer timer;
+        private Timer timer;
 
         public ButtonClickState(SplashCartoonController owner, HierarchicalStateMachine hsm)
         : base(owner, hsm)
@@ -239,7 +239,7 @@ public class SplashCartoonController : MonoBehaviour
 
     private class ClickStartState : State<SplashCartoonController>
     {
-        private readonly Timer timer;
+        private Timer timer;
 
         public ClickStartState(SplashCartoonController owner, HierarchicalStateMachine hsm)
         : base(owner, hsm)

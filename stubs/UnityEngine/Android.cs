@@ -95,13 +95,11 @@ namespace UnityEngine
 
         static Type Find(string className)
         {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            // The stand-ins of the Java classes are built into this assembly (stubs/Android).
+            Type type = typeof(AndroidJavaClass).Assembly.GetType(className);
+            if (type != null)
             {
-                Type type = assembly.GetType(className);
-                if (type != null)
-                {
-                    return type;
-                }
+                return type;
             }
             lock (missing)
             {

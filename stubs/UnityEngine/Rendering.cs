@@ -249,25 +249,42 @@ namespace UnityEngine
             return hash;
         }
 
+        /// <summary>
+        /// The controller asset's part is the host's: it hears each trigger set and state played, and
+        /// puts the animator in a state with EnterState.
+        /// </summary>
+        public static Action<Animator, string> Cue;
+
+        AnimatorStateInfo currentState;
+
+        public void EnterState(string tag, float normalizedTime)
+        {
+            currentState = new AnimatorStateInfo { tagHash = StringToHash(tag), normalizedTime = normalizedTime };
+        }
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo();
+            return currentState;
         }
 
         public void Play(string stateName)
         {
+            Cue?.Invoke(this, stateName);
         }
 
         public void Play(string stateName, int layer)
         {
+            Cue?.Invoke(this, stateName);
         }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
+            Cue?.Invoke(this, stateName);
         }
 
         public void SetTrigger(string name)
         {
+            Cue?.Invoke(this, name);
         }
 
         public void ResetTrigger(string name)

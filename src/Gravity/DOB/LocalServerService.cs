@@ -102,6 +102,7 @@ namespace Gravity.DOB
             gameData.Init();
 
             GameDataSet.Instance.Init();
+            LeaderboardScoreReporter.Instance.Init();
 
             timeService = TimeService.Instance;
 

@@ -1,0 +1,229 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+
+namespace Play
+{
+    /// <summary>
+    /// The "MainMenu" scene: menus and message boxes by the names the code opens, one object per
+    /// view model, the managers; and the character and pet prefabs the menus load.
+    /// </summary>
+    public static class MainMenuScene
+    {
+        static readonly string[] Menus =
+        {
+            "MainMenuPanel", "LevelNodePanel", "EndlessForePanel", "ShopPanel", "AvaterPanel", "PokedexPanel", "RankPanel",
+            "LevelNodeForePanel", "EndlessLevelPanel", "EndlessLevelNodeForePanel"
+        };
+
+        static readonly string[] MessageBoxes =
+        {
+            "GameSettingMessageBox", "SubscriptionExplainMessageBox", "SubscriptionMessageBox", "DialyRewardMessageBox",
+            "DialyMissionMessageBox", "GachaboxMessageBox", "PetMessagebox", "ChildGiftMessageBox", "FatherGiftMessageBox",
+            "CompensateGiftMessageBox", "QuickPaymentMessageBox", "UnlockChapterMessageBox", "BookItroductionPanel",
+            "SelectPageMessageBox", "RewardPreviewMessagebox", "ItemInfoMessageBox", "CardStoryMessagebox", "EndlessStoryPanel",
+            "StoryPlotMessagebox", "LevelAdMessageBox", "HelpMessageBox", "ExitGameMessageBox", "GooglePlayMessageBox",
+            "MaskMessageBox", StartScene.MessageBoxYesNo
+        };
+
+        public static void Register()
+        {
+            EngineHost.RegisterScene("MainMenu", Load);
+            foreach (string asset in Build.DataValues("AssetName", "Data/Common/CharacterItemData"))
+            {
+                Model("Character/" + asset);
+            }
+            foreach (string asset in Build.DataValues("AssetName", "Data/Common/PetItemData"))
+            {
+                Model("Pet/" + asset);
+            }
+        }
+
+        /// <summary>
+        /// A character or pet model: an Animator on the root and a Renderer below it.
+        /// </summary>
+        static void Model(string path)
+        {
+            GameObject prefab = Build.Prefab(path, typeof(Animator));
+            Build.Add<Renderer>(Build.Child(prefab, "Mesh"));
+        }
+
+        public static void Load()
+        {
+            GameObject screens = Build.Root("ScreenManager");
+            Build.Add<ScreenManager>(screens, s =>
+            {
+                s.startState = "MainMenuPanel";
+                foreach (string name in Menus)
+                {
+                    GameObject panel = Build.Child(screens, name);
+                    Build.Add<Animator>(panel);
+                    panel.SetActive(false);
+                    s.panels.Add(panel);
+                }
+            });
+
+            GameObject models = Build.Root("UIModelManager");
+            string[] modelNames = { UIModelManager.BookItems, UIModelManager.OpenBook, UIModelManager.CharacterModel, UIModelManager.PetModel };
+            UIModelManager.ModelItem[] modelItems = Array.ConvertAll(modelNames, name => new UIModelManager.ModelItem { name = name, root = Build.Child(models, name) });
+            Build.Add<UIModelManager>(models, m => m.modelItemArray = modelItems);
+
+            GameObject effects = Build.Root("EffectManager");
+            Build.Add<EffectManager>(effects, e =>
+            {
+                e.effects.Add(Build.Child(effects, "CurrentLevelNodePoint"));
+                e.effects.Add(Build.Child(effects, "UnlockLevelNodePoint"));
+            });
+
+            GameObject menu = Build.Root("MainMenu");
+            GameObject eventSystem = Build.Child(menu, "EventSystem");
+            MainMenuViewModel mainMenu = View<MainMenuViewModel>(menu);
+            ChapterViewModel chapter = View<ChapterViewModel>(menu);
+            ChapterScrollHelper chapterScroll = View<ChapterScrollHelper>(menu);
+            Scroll(chapterScroll.gameObject);
+            chapterScroll.scrollSnap = Build.Add<HorizontalScrollSnap>(chapterScroll.gameObject);
+            LevelNodeViewModel levelNode = View<LevelNodeViewModel>(menu);
+            EndlessLevelViewModel endless = View<EndlessLevelViewModel>(menu);
+            SelectedPageViewModel selectedPage = View<SelectedPageViewModel>(menu);
+            PageRewardPreviewViewModel rewardPreview = View<PageRewardPreviewViewModel>(menu);
+            CardStoryViewModel cardStory = View<CardStoryViewModel>(menu);
+            DirectorController director = View<DirectorController>(menu);
+            director.controllerPoint = Build.Child(director.gameObject, "ControllerPoint").transform;
+            director.stage = Build.Add<StageController>(Build.Child(director.gameObject, "Stage"), s =>
+            {
+                s.animator = Build.Add<Animator>(s.gameObject);
+                s.stageParent = s.transform;
+            });
+            director.camera = Build.Add<Camera>(director.gameObject);
+            View<ShopViewModel>(menu);
+            View<QuickPaymentViewModel>(menu);
+            PetViewModel pet = View<PetViewModel>(menu);
+            View<AvaterViewModel>(menu).pet = pet;
+            View<PokedexViewModel>(menu);
+            ItemInfoViewModel itemInfo = View<ItemInfoViewModel>(menu);
+            View<GameSettingViewModel>(menu);
+            View<RankViewModel>(menu);
+            View<GooglePlayViewModel>(menu);
+            View<DailyRewardViewModel>(menu);
+            View<DailyMissionsViewModel>(menu);
+            View<DailyLevelViewModel>(menu);
+            GachaboxViewModel gachabox = View<GachaboxViewModel>(menu);
+            MonthlyViewModel monthly = View<MonthlyViewModel>(menu);
+            gachabox.monthlyCard = monthly;
+            monthly.gachabox = gachabox;
+            View<SubscriptionViewModel>(menu);
+            View<FreeRewardViewModel>(menu);
+            View<FacebookViewModel>(menu);
+            View<ChildGiftViewModel>(menu);
+            View<FatherGiftViewModel>(menu);
+            View<CompensateGiftViewModel>(menu);
+            ToastViewModel toast = View<ToastViewModel>(menu);
+            View<NewCollectItemViewModel>(menu);
+            View<AdvertisementViewModel>(menu);
+            View<RedPointManager>(menu);
+            View<LanguageController>(menu).belverioLanguages = new[] { Language.ENU, Language.CHS };
+            View<LocalizationDebug>(menu);
+            FlipBookGuide flipBookGuide = View<FlipBookGuide>(menu);
+            flipBookGuide.animator = Build.Add<Animator>(flipBookGuide.gameObject);
+            flipBookGuide.content = Build.Child(flipBookGuide.gameObject, "Hand");
+            flipBookGuide.duration = 5;
+            // The first level of the second page: the hand shows how to turn to it.
+            flipBookGuide.targetLevelID = 3;
+            VerticalScrollInitPosition levelNodeScroll = View<VerticalScrollInitPosition>(menu);
+            Scroll(levelNodeScroll.gameObject);
+            StoryItemScrollController storyScroll = View<StoryItemScrollController>(menu);
+            storyScroll.scrollRect = Scroll(storyScroll.gameObject);
+            HorizontalItemScrollController avaterScroll = View<HorizontalItemScrollController>(menu);
+            avaterScroll.scrollRect = Scroll(avaterScroll.gameObject);
+            avaterScroll.scrollSnap = Build.Add<HorizontalScrollSnap>(avaterScroll.gameObject);
+            CustomizationController character = View<CustomizationController>(menu);
+            character.roleMenu = true;
+            character.modelParent = character.transform;
+
+            OpenBook(modelItems[1].root, levelNode, endless);
+
+            GameObject instances = Build.Root("InstanceManager");
+            Build.Add<InstanceManager>(instances, i =>
+            {
+                i.eventSystem = eventSystem;
+                i.mainMenu = mainMenu;
+                i.chapterViewModel = chapter;
+                i.levelNode = levelNode;
+                i.endlessViewModel = endless;
+                i.selectedPage = selectedPage;
+                i.rewardPreview = rewardPreview;
+                i.cardStory = cardStory;
+                i.itemInfo = itemInfo;
+                i.toast = toast;
+                i.petViewmodel = pet;
+                i.customizationController = character;
+                i.flipBookGuide = flipBookGuide;
+                i.levelNodeScrollPosition = levelNodeScroll;
+                i.storyScrollController = storyScroll;
+                i.avaterScrollController = avaterScroll;
+            });
+
+            Build.Wake(screens, models, effects, StartScene.MaterialManager(), StartScene.MessageBoxes(MessageBoxes), instances, menu);
+        }
+
+        /// <summary>
+        /// The 3D book of the level pages: its cover opens and closes (OpenBookController), its pages
+        /// turn (BookController). Their animator states are played by AnimatorStates.
+        /// </summary>
+        static void OpenBook(GameObject root, LevelNodeViewModel levelNode, EndlessLevelViewModel endless)
+        {
+            GameObject book = Build.Child(root, "Book");
+            Animator bookAnimator = Build.Add<Animator>(book);
+            Build.Add<AnimatorStates>(book).On("OpenPage", "Next", 0.5f).On("ClosePage", "Previous", 0.5f, "Idle");
+            AnimatorStateController bookStates = Build.Add<AnimatorStateController>(book);
+            Build.Add<Camera>(book);
+            Build.Add<SnapShotEffect>(book);
+            Build.Add<BookController>(book, b =>
+            {
+                b.bookAnimator = bookAnimator;
+                b.bookAnimatorStateController = bookStates;
+                b.pageUI = Build.Add<RectTransform>(Build.Child(book, "PageUI"));
+                b.endlessPageUI = Build.Add<RectTransform>(Build.Child(book, "EndlessPageUI"));
+                b.pageCanvas = Build.Add<Canvas>(b.pageUI.gameObject);
+                b.meshCamera = book.GetComponent<Camera>();
+                b.meshMinNode = Build.Child(book, "MeshMin").transform;
+                b.meshMaxNode = Build.Child(book, "MeshMax").transform;
+                b.blankTexture = new Texture();
+                b.pageA = new BookController.Page { renderer = Build.Add<Renderer>(Build.Child(book, "PageA"), r => r.sharedMaterial = new Material()) };
+                b.pageB = new BookController.Page { renderer = Build.Add<Renderer>(Build.Child(book, "PageB"), r => r.sharedMaterial = new Material()) };
+            });
+
+            GameObject cover = Build.Child(root, "Cover");
+            Animator coverAnimator = Build.Add<Animator>(cover);
+            Build.Add<AnimatorStates>(cover).On("Show", "Showing", 0.5f, "Shown").On("Close", "Close", 0.5f, "Idle");
+            Build.Add<OpenBookController>(cover, o =>
+            {
+                o.anim = coverAnimator;
+                o.bookAnimator = bookAnimator;
+                o.stateController = Build.Add<AnimatorStateController>(cover);
+                o.closeMaxWaitTime = 1;
+            });
+            Build.Add<BookControllerRegister>(book, r =>
+            {
+                r.levelNode = levelNode;
+                r.endlessNode = endless;
+            });
+        }
+
+        static ScrollRect Scroll(GameObject go)
+        {
+            RectTransform viewport = Build.Add<RectTransform>(go);
+            return Build.Add<ScrollRect>(go, s =>
+            {
+                s.viewport = viewport;
+                s.content = Build.Add<RectTransform>(Build.Child(go, "Content"));
+            });
+        }
+
+        static T View<T>(GameObject parent) where T : Component
+        {
+            return Build.Add<T>(Build.Child(parent, typeof(T).Name));
+        }
+    }
+}
