@@ -93,7 +93,7 @@ namespace Game.Tests
             Enter(game);
             Assert.Equal("moved to (1,2); lit (1,1) (1,2) (1,3), connected to the goal", game.Execute("drag 2 2 Up"));
             // The first fragment picked up opens its panel and pauses the level until it is closed.
-            Run(game, "wait 2", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6");
+            Run(game, "wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6");
         }
 
         /// <summary>
