@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,17 +7,20 @@ namespace Play
     /// <summary>
     /// The part of an animator controller asset that the code waits on: a cue (a trigger set or a
     /// state played) enters a tagged state, which plays through in the given time and then holds, or
-    /// goes on to another tagged state.
+    /// goes on to another tagged state. A default state (no cue) plays each time the object is enabled.
     /// </summary>
     public class AnimatorStates : MonoBehaviour
     {
+        [Serializable]
         class Rule
         {
             public string cue, tag, next;
             public float seconds;
         }
 
-        readonly List<Rule> rules = new List<Rule>();
+        // Kept by the copy that Instantiate makes, as a controller asset is shared by a prefab's copies.
+        [SerializeField]
+        List<Rule> rules = new List<Rule>();
         Rule playing;
         float elapsed;
 
@@ -39,6 +43,16 @@ namespace Play
         {
             rules.Add(new Rule { cue = cue, tag = tag, seconds = seconds, next = next });
             return this;
+        }
+
+        public AnimatorStates Default(string tag, float seconds)
+        {
+            return On(null, tag, seconds);
+        }
+
+        void OnEnable()
+        {
+            Play(GetComponent<Animator>(), null);
         }
 
         void Play(Animator animator, string cue)

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Gravity.DataBinding;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
@@ -81,7 +84,7 @@ namespace Play
             MainMenuViewModel mainMenu = View<MainMenuViewModel>(menu);
             ChapterViewModel chapter = View<ChapterViewModel>(menu);
             ChapterScrollHelper chapterScroll = View<ChapterScrollHelper>(menu);
-            Scroll(chapterScroll.gameObject);
+            ChapterBooks(Scroll(chapterScroll.gameObject));
             chapterScroll.scrollSnap = Build.Add<HorizontalScrollSnap>(chapterScroll.gameObject);
             LevelNodeViewModel levelNode = View<LevelNodeViewModel>(menu);
             EndlessLevelViewModel endless = View<EndlessLevelViewModel>(menu);
@@ -96,6 +99,7 @@ namespace Play
                 s.stageParent = s.transform;
             });
             director.camera = Build.Add<Camera>(director.gameObject);
+            Stage(director);
             View<ShopViewModel>(menu);
             View<QuickPaymentViewModel>(menu);
             PetViewModel pet = View<PetViewModel>(menu);
@@ -115,7 +119,8 @@ namespace Play
             View<SubscriptionViewModel>(menu);
             View<FreeRewardViewModel>(menu);
             View<FacebookViewModel>(menu);
-            View<ChildGiftViewModel>(menu);
+            // The child gift offers OneRMBGiftBag, shop item 11 (its default shopID 12 is the father gift's).
+            View<ChildGiftViewModel>(menu).shopID = 11;
             View<FatherGiftViewModel>(menu);
             View<CompensateGiftViewModel>(menu);
             ToastViewModel toast = View<ToastViewModel>(menu);
@@ -140,6 +145,10 @@ namespace Play
             CustomizationController character = View<CustomizationController>(menu);
             character.roleMenu = true;
             character.modelParent = character.transform;
+            Audio(menu);
+            CharacterGot(menu);
+            GameObject avatarImage = Build.Child(menu, "AsyncImageDownload");
+            Build.Add<AsyncImageDownload>(avatarImage, a => a.targetImage = Build.Add<Image>(avatarImage));
 
             OpenBook(modelItems[1].root, levelNode, endless);
 
@@ -164,7 +173,9 @@ namespace Play
                 i.avaterScrollController = avaterScroll;
             });
 
-            Build.Wake(screens, models, effects, StartScene.MaterialManager(), StartScene.MessageBoxes(MessageBoxes), instances, menu);
+            GameObject boxes = StartScene.MessageBoxes(MessageBoxes);
+            GameObject debug = DebugWindows(screens, boxes);
+            Build.Wake(screens, models, effects, StartScene.MaterialManager(), boxes, instances, menu, debug);
         }
 
         /// <summary>
@@ -211,6 +222,38 @@ namespace Play
             });
         }
 
+        /// <summary>
+        /// The chapter carousel: one book per chapter (endless first), bound to ChapterViewModel's list. A book's
+        /// UnlockEvent plays its unlock animation, whose end runs the chapter's UnlockedCommand.
+        /// </summary>
+        static void ChapterBooks(ScrollRect carousel)
+        {
+            GameObject go = carousel.gameObject;
+            Build.Add<DataContext>(go, d => d.sourceName = "ChapterViewModel");
+            ContainerPreprocess books = Build.Add<ContainerPreprocess>(go, p => p.items = new List<GameObject>());
+            foreach (string chapter in Build.DataValues("ChapterID", "Data/Common/EndlessLevelData", "Data/Common/LevelData"))
+            {
+                GameObject book = Build.Child(carousel.content.gameObject, "Book" + chapter);
+                Build.Add<DataContext>(book);
+                Build.Add<Animator>(book);
+                Build.Add<AnimatorStates>(book).On("Unlock", "Unlock", 1, "UnlockEnd");
+                Build.Add<AnimatorBinder>(book, a =>
+                {
+                    a.sourcePath = "UnlockEvent";
+                    a.parameterType = AnimatorBinder.ParameterType.Trigger;
+                    a.parameterName = "Unlock";
+                });
+                Build.Add<AnimationStateCallBack>(book, a => a.stateTag = "UnlockEnd");
+                Build.Add<AnimatorCallBackBinder>(book, a => a.startEventSourcePath = "UnlockedCommand");
+                books.items.Add(book);
+            }
+            Build.Add<ConstantContainerControlBinder>(go, c =>
+            {
+                c.sourcePath = "LevelChapterList";
+                c.container = carousel.content;
+            });
+        }
+
         static ScrollRect Scroll(GameObject go)
         {
             RectTransform viewport = Build.Add<RectTransform>(go);
@@ -219,6 +262,103 @@ namespace Play
                 s.viewport = viewport;
                 s.content = Build.Add<RectTransform>(Build.Child(go, "Content"));
             });
+        }
+
+        /// <summary>
+        /// The story stage: a stage prefab per script, whose build animation plays when it is placed; the stage
+        /// points the actors stand on; an actor prefab per name, whose Enter trigger plays on into Idle.
+        /// </summary>
+        static void Stage(DirectorController director)
+        {
+            const string cards = "Data/Common/CardItemData";
+            StageController stage = director.stage;
+            stage.stageList = Prefabs(Build.DataValues("StagePrefabName", cards), go => Build.Add<AnimatorStates>(go).Default("Build", 1));
+            stage.positionList = Build.DataValues("Position", cards).Select(name => Build.Child(stage.gameObject, name).transform).ToArray();
+            director.actorPrefabs = Prefabs(Build.DataValues("PrefabName", cards), go =>
+            {
+                Build.Add<AnimatorStates>(go).On("Enter", "Enter", 1, "Idle");
+                Build.Add<ActorController>(go, a => a.animator = go.GetComponent<Animator>());
+            });
+        }
+
+        static GameObject[] Prefabs(IEnumerable<string> names, Action<GameObject> setup)
+        {
+            return names.Select(name =>
+            {
+                GameObject go = EngineHost.CreatePrefab(name);
+                Build.Add<Animator>(go);
+                setup(go);
+                return go;
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// The menu's sounds, one child per AudioName, and its music.
+        /// </summary>
+        static void Audio(GameObject menu)
+        {
+            GameObject audio = Build.Child(menu, "GameAudioManager");
+            var sounds = Enum.GetNames(typeof(AudioName)).Select(name => Build.Add<AudioSource>(Build.Child(audio, name))).ToList();
+            Build.Add<GameAudioManager>(audio, a =>
+            {
+                a.baseAudioPrefab = EngineHost.CreatePrefab("Sound");
+                Build.Add<AudioSource>(a.baseAudioPrefab);
+                a.loopBgm = sounds.First(s => s.name == "MainMenu_BGM");
+                a.loopBgm.clip = new AudioClip { name = "MainMenu_BGM" };
+            });
+        }
+
+        /// <summary>
+        /// The panel that shows a character just obtained: the model scales in over a mask, the card animations
+        /// play, then it waits (IdleState) for its close button.
+        /// </summary>
+        static void CharacterGot(GameObject menu)
+        {
+            GameObject go = Build.Child(menu, "CharacterGotController");
+            GameObject panel = Build.Child(go, "Panel");
+            panel.SetActive(false);
+            Build.Add<CharacterGotController>(go, c =>
+            {
+                c.panelRoot = panel;
+                c.characterNameText = Build.Add<Text>(Build.Child(panel, "Name"));
+                c.mask = Build.Add<Image>(Build.Child(panel, "Mask"));
+                c.characterParent = Build.Child(go, "Character").transform;
+                c.rotateCurve = new AnimationCurve();
+                c.maskAlphaCurve = new AnimationCurve();
+                c.characterScaleInDuration = 0.5f;
+                c.fadeOutDuration = 0.5f;
+                c.currentScaleConfig = new InGameCardController.ScaleConfig { duration = 0.5f, animator = Build.Add<Animator>(Build.Child(panel, "Card")), nextStateName = "AlphaFadeState" };
+                c.alphaFadeConfig = new InGameCardController.AlphaFadeConfig { duration = 0.5f, animator = Build.Add<Animator>(Build.Child(panel, "Light")), nextStateName = "IdleState" };
+            });
+        }
+
+        /// <summary>
+        /// The IMGUI debug windows of a debug build (their buttons: `gui LABEL`). MenuDebug drives a ScreenManagerEx
+        /// over the same menus (its states) and message boxes (its panels); ImageEffectDebug the menu camera's ripple.
+        /// </summary>
+        static GameObject DebugWindows(GameObject screens, GameObject boxes)
+        {
+            GameObject debug = Build.Root("Debug");
+            Build.Add<ScreenManagerEx>(debug, s =>
+            {
+                foreach (Transform menu in screens.transform)
+                {
+                    s.screenStates.Add(menu.gameObject);
+                }
+                foreach (Transform box in boxes.transform)
+                {
+                    s.panels.Add(box.gameObject);
+                }
+            });
+            Build.Add<MenuDebug>(debug);
+            Build.Add<SystemUtilityDebug>(debug);
+            Build.Add<Gravity.Platform.SocialControllerDebug>(debug);
+            Build.Add<BookControllerDebug>(debug);
+            Build.Add<ImageEffectDebug>(debug);
+            GameObject camera = Build.Child(debug, "Main Camera");
+            Build.Add<Camera>(camera);
+            Build.Add<RippleEffect>(camera);
+            return debug;
         }
 
         static T View<T>(GameObject parent) where T : Component

@@ -106,6 +106,29 @@ namespace Play
                         return LevelScene.Drag(Number(argument, 0), Number(argument, 1), Word(argument, 2));
                     case "click":
                         return LevelScene.Click(Number(argument, 0), Number(argument, 1));
+                    case "set":
+                        return Set(argument);
+                    case "key":
+                        KeyCode key;
+                        if (!Enum.TryParse(argument, out key))
+                        {
+                            throw new CommandException("not a key: " + argument);
+                        }
+                        EngineHost.QueueKeyUp(key);
+                        Settle();
+                        return null;
+                    case "network-debug":
+                        // NetworkDebug beside the connection and session controllers it drives. Its Start sets up
+                        // the network again, so ServerManager starts the local server again (the save is read anew).
+                        GameObject network = GameObject.Find("Network");
+                        if (!network.GetComponent<NetworkDebug>())
+                        {
+                            NetworkDebug window = network.AddComponent<NetworkDebug>();
+                            window.serverHost = "127.0.0.1";
+                            window.serverPort = 14222;
+                        }
+                        Settle();
+                        return "ok";
                     case "gui":
                         EngineHost.QueueGuiClick(argument);
                         Settle();
@@ -122,7 +145,7 @@ namespace Play
                         EngineHost.Quit();
                         return "bye";
                     default:
-                        return "commands: tap PATH, show PATH, drag ROW COL DIR, click ROW COL, gui LABEL, wait SECONDS, quit";
+                        return "commands: tap PATH, show PATH, set PATH VALUE, key KEY, network-debug, drag ROW COL DIR, click ROW COL, gui LABEL, wait SECONDS, quit";
                 }
             }
             catch (CommandException e)
@@ -198,7 +221,30 @@ namespace Play
         }
 
         /// <summary>
-        /// A bind name registered with BindingManager, then properties, [i] for a list item.
+        /// Sets the property at a binding path, as a control bound to it would (a scroll's page, a switch).
+        /// </summary>
+        static string Set(string argument)
+        {
+            int space = argument.LastIndexOf(' ');
+            int dot = argument.LastIndexOf('.', space < 0 ? 0 : space);
+            if (space < 0 || dot < 0)
+            {
+                throw new CommandException("usage: set PATH VALUE");
+            }
+            object target = Resolve(argument.Substring(0, dot));
+            string name = argument.Substring(dot + 1, space - dot - 1);
+            PropertyInfo property = target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (property == null)
+            {
+                throw new CommandException("no property " + name + " in " + target.GetType().Name);
+            }
+            property.SetValue(target, Convert.ChangeType(argument.Substring(space + 1), property.PropertyType, CultureInfo.InvariantCulture));
+            Settle();
+            return "ok";
+        }
+
+        /// <summary>
+        /// A bind name registered with BindingManager (or a message box's name), then properties, [i] for a list item.
         /// </summary>
         public static object Resolve(string path)
         {
@@ -215,6 +261,9 @@ namespace Play
                 if (i == 0)
                 {
                     value = BindingManager.Instance.GetSource(name);
+                    // A message box: the MessageBoxViewModel its panel's buttons bind to (YesCommand...).
+                    MessageBoxManager.MessageBoxItem box = value == null && MessageBoxManager.Instance ? MessageBoxManager.Instance.GetMessageBoxItem(name) : null;
+                    value = box != null ? box.viewModel : value;
                     if (value == null)
                     {
                         throw new CommandException("no binding source " + name);

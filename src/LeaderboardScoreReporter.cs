@@ -165,6 +165,6 @@ public class LeaderboardScoreReporter
             container.isDataDirty = true;
         }
 
-        SocialController.Instance.ReportScore(leaderboardID, score);
+        SocialController.Instance.ReportScore(data.LeadberboardID, score);
     }
 }

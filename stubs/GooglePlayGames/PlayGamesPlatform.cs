@@ -27,10 +27,11 @@ namespace GooglePlayGames
         }
 
         /// <summary>
-        /// Social.localUser stays signed in: the engine stand-in's local user has no sign-out.
+        /// Signs Social.localUser out, as the plugin does for the user it signed in.
         /// </summary>
         public void SignOut()
         {
+            Social.SignOut();
         }
 
         /// <summary>

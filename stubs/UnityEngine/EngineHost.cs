@@ -25,6 +25,8 @@ namespace UnityEngine
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         internal static readonly List<string> guiClicks = new List<string>();
         internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
+        // Answers of platform services, which come on a later frame, as the device's do.
+        internal static readonly List<Action> nextFrame = new List<Action>();
         internal static AsyncOperation pendingScene;
         internal static string pendingSceneName;
         static readonly List<KeyCode> queuedKeys = new List<KeyCode>();
@@ -88,6 +90,12 @@ namespace UnityEngine
             Time.realtimeSinceStartup = (float)unscaledClock;
             keysUp.UnionWith(queuedKeys);
             queuedKeys.Clear();
+            Action[] answers = nextFrame.ToArray();
+            nextFrame.Clear();
+            foreach (Action answer in answers)
+            {
+                answer();
+            }
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
                 if (b.isEnabled && !b.started)
@@ -148,6 +156,7 @@ namespace UnityEngine
             scenes.Clear();
             prefabs.Clear();
             guiClicks.Clear();
+            nextFrame.Clear();
             queuedKeys.Clear();
             keysUp.Clear();
             pendingScene = null;

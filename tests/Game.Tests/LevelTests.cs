@@ -26,6 +26,7 @@ namespace Game.Tests
             game.Execute("quit");
 
             var again = new FreshGame(data);
+            TurnToFirstChapter(again);
             Run(again, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand");
             Assert.Equal("3", again.Execute("show " + FirstPage + "[0].NodeStarNumber"));
             Assert.Equal("False", again.Execute("show " + FirstPage + "[1].IsLocked"));
@@ -42,6 +43,7 @@ namespace Game.Tests
             game.Execute("quit");
 
             var again = new FreshGame(data);
+            TurnToFirstChapter(again);
             Run(again, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap " + FirstPage + "[1].SelectCommand", "wait 4");
             Run(again, "wait 5");
             Assert.Equal("False", again.Execute("show GamePlayStateController.EnableFailView"));
@@ -103,6 +105,14 @@ namespace Game.Tests
         {
             Run(game, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand",
                 "wait 2", "tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
+        }
+
+        /// <summary>
+        /// Once level 1 is won the endless book unlocks, and the menu turns its carousel to it: turn it back.
+        /// </summary>
+        private static void TurnToFirstChapter(FreshGame game)
+        {
+            Run(game, "wait 3", "set ChapterViewModel.SelectingItemIndex 1", "set ChapterViewModel.SelectedItemIndex 1");
         }
 
         private static void Run(FreshGame game, params string[] lines)

@@ -2230,7 +2230,7 @@ namespace Gravity.DOB
             Dictionary<int, MissionMessage> missions = new Dictionary<int, MissionMessage>();
             foreach(var item in gameData.dailyLevelDic)
             {
-                int random = this.random.Next(0, item.Value.levelIds.Count - 1);
+                int random = this.random.Next(0, item.Value.levelIds.Count);
                 int id = item.Value.levelIds[random];
                 MissionMessage levelMsg = new MissionMessage()
                 {

@@ -83,7 +83,10 @@ namespace Gravity.DOB
                 var key = (K)ReadValue(buffer, typeof(K));
                 var item = new V();
                 item.Deserialize(buffer);
-                dictionary[key] = item;
+                // An entry the server replaced under the same key is removed and added again: the
+                // views follow Add and Remove, not Replace.
+                dictionary.Remove(key);
+                dictionary.Add(key, item);
             }
             for (int count = buffer.ReadInt32(); count > 0; count--)
             {

@@ -1,5 +1,6 @@
 // Stands in for the Unity engine: UnityEngine.SocialPlatforms (the interfaces the leaderboard code reads) and the
-// Social API: a local user who signs in at once, scores and achievement progress kept in memory.
+// Social API: a local user whose sign-in succeeds on the next frame (SignOut, internal, is the Google Play
+// plugin's part), scores and achievement progress kept in memory.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -66,8 +67,16 @@ namespace UnityEngine
 
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
-                callback?.Invoke(true);
+                EngineHost.nextFrame.Add(() =>
+                {
+                    authenticated = true;
+                    callback?.Invoke(true);
+                });
+            }
+
+            internal void SignOut()
+            {
+                authenticated = false;
             }
         }
 
@@ -85,6 +94,11 @@ namespace UnityEngine
         public static ILocalUser localUser
         {
             get { return user; }
+        }
+
+        internal static void SignOut()
+        {
+            user.SignOut();
         }
 
         public static void ShowAchievementsUI()
