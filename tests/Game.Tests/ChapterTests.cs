@@ -22,16 +22,16 @@ namespace Game.Tests
         {
             var game = NewGame();
             Assert.Equal("UnlockDone", game.Execute("show " + FirstChapter + ".UnlockState"));
-            Run(game, "tap " + FirstChapter + ".SelectedCommand");
+            game.Run("tap " + FirstChapter + ".SelectedCommand");
             Assert.Equal("BookItroductionPanel", Box(game));
-            Run(game, "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2");
+            game.Run("tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2");
             Assert.Equal("LevelNodePanel", Menu(game));
             Assert.Equal("The River", game.Execute("show LevelNodeViewModel.PageName"));
 
-            Run(game, "tap LevelNodeViewModel.BackCommand", "wait 2");
+            game.Run("tap LevelNodeViewModel.BackCommand", "wait 2");
             TurnTo(game, 2);
             Assert.Equal("cannot", game.Execute("tap " + FirstChapter + ".SelectedCommand"));
-            Run(game, "tap " + SecondChapter + ".SelectedCommand");
+            game.Run("tap " + SecondChapter + ".SelectedCommand");
             Assert.Equal("UnlockChapterMessageBox", Box(game));
             Assert.Equal("MainMenuPanel", Menu(game));
         }
@@ -42,17 +42,17 @@ namespace Game.Tests
         {
             var game = NewGame();
             TurnTo(game, 2);
-            Run(game, "tap " + SecondChapter + ".SelectedCommand");
+            game.Run("tap " + SecondChapter + ".SelectedCommand");
             int diamonds = Diamonds(game);
-            Run(game, "tap ChapterViewModel.MoneyUnlockCommand", "wait 1");
+            game.Run("tap ChapterViewModel.MoneyUnlockCommand", "wait 1");
             Assert.Equal("Not paid", game.Execute("show ToastViewModel.GeneralText"));
             Assert.Equal("Locked", game.Execute("show " + SecondChapter + ".UnlockState"));
             Assert.Equal(diamonds, Diamonds(game));
 
-            Run(game, "tap ChapterViewModel.FragmentUnlockCommand", "wait 2");
+            game.Run("tap ChapterViewModel.FragmentUnlockCommand", "wait 2");
             Assert.Equal("UnlockDone", game.Execute("show " + SecondChapter + ".UnlockState"));
             Assert.Equal(diamonds - 100, Diamonds(game));
-            Run(game, "tap " + SecondChapter + ".SelectedCommand");
+            game.Run("tap " + SecondChapter + ".SelectedCommand");
             Assert.Equal("BookItroductionPanel", Box(game));
         }
 
@@ -65,31 +65,31 @@ namespace Game.Tests
             var game = NewGame();
             EnterFirstChapter(game);
             int diamonds = Diamonds(game);
-            Run(game, "tap LevelNodeViewModel.CurPageItem.ClaimRewardCommand");
+            game.Run("tap LevelNodeViewModel.CurPageItem.ClaimRewardCommand");
             Assert.Equal("RewardPreviewMessagebox", Box(game));
-            Run(game, "tap PageRewardPreviewViewModel.CloseCommand", "tap LevelNodeViewModel.SwipeRightCommand", "wait 2");
+            game.Run("tap PageRewardPreviewViewModel.CloseCommand", "tap LevelNodeViewModel.SwipeRightCommand", "wait 2");
             Assert.Equal("The Bridge", game.Execute("show LevelNodeViewModel.PageName"));
             Assert.Equal("False", game.Execute("show LevelNodeViewModel.IsUnlockPageStory"));
             Assert.Equal(diamonds, Diamonds(game));
 
-            Run(game, "tap LevelNodeViewModel.UnlockPageCommand", "wait 8");
+            game.Run("tap LevelNodeViewModel.UnlockPageCommand", "wait 8");
             Assert.Equal(diamonds - 20, Diamonds(game));
             Assert.Equal("False", game.Execute("show LevelNodeViewModel.NodeList[0].IsLocked"));
             Assert.Equal("True", game.Execute("show LevelNodeViewModel.NodeList[1].IsLocked"));
 
-            Run(game, "tap LevelNodeViewModel.OpenSelectedPageCommand", "tap SelectedPageViewModel.PageItemList[0].SkipPageCommand");
+            game.Run("tap LevelNodeViewModel.OpenSelectedPageCommand", "tap SelectedPageViewModel.PageItemList[0].SkipPageCommand");
             Assert.Equal("The River", game.Execute("show LevelNodeViewModel.PageName"));
             WinFirstLevel(game);
-            Run(game, "tap LevelNodeViewModel.NodeList[1].SelectCommand", "wait 4");
+            game.Run("tap LevelNodeViewModel.NodeList[1].SelectCommand", "wait 4");
             Assert.StartsWith("rotated", game.Execute("click 2 1"));
-            Run(game, "wait 12");
+            game.Run("wait 12");
             Assert.Equal("3", game.Execute("show GameData.StarCount"));
-            Run(game, "tap InGameCardController.MainMenu", "wait 4");
+            game.Run("tap InGameCardController.MainMenu", "wait 4");
 
             diamonds = Diamonds(game);
-            Run(game, "tap LevelNodeViewModel.CurPageItem.ClaimRewardCommand", "wait 1");
+            game.Run("tap LevelNodeViewModel.CurPageItem.ClaimRewardCommand", "wait 1");
             Assert.Equal(diamonds + 20, Diamonds(game));
-            Run(game, "tap NewCollectItemViewModel.ExitPanelCommand", "tap LevelNodeViewModel.CurPageItem.ClaimRewardCommand", "wait 1");
+            game.Run("tap NewCollectItemViewModel.ExitPanelCommand", "tap LevelNodeViewModel.CurPageItem.ClaimRewardCommand", "wait 1");
             Assert.Equal("RewardPreviewMessagebox", Box(game));
             Assert.Equal(diamonds + 20, Diamonds(game));
         }
@@ -102,17 +102,17 @@ namespace Game.Tests
             var game = NewGame();
             EnterFirstChapter(game);
             WinFirstLevel(game);
-            Run(game, "tap LevelNodeViewModel.SwipeRightCommand", "wait 2", "tap LevelNodeViewModel.NodeList[1].UnlockCommand");
+            game.Run("tap LevelNodeViewModel.SwipeRightCommand", "wait 2", "tap LevelNodeViewModel.NodeList[1].UnlockCommand");
             Assert.NotEqual("LevelAdMessageBox", Box(game));
 
-            Run(game, "tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
+            game.Run("tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
             WinMap3(game);
-            Run(game, "wait 12", "tap InGameCardController.MainMenu", "wait 4");
+            game.Run("wait 12", "tap InGameCardController.MainMenu", "wait 4");
             Assert.Equal("True", game.Execute("show LevelNodeViewModel.NodeList[1].IsLocked"));
             int diamonds = Diamonds(game);
-            Run(game, "tap LevelNodeViewModel.NodeList[1].UnlockCommand");
+            game.Run("tap LevelNodeViewModel.NodeList[1].UnlockCommand");
             Assert.Equal("LevelAdMessageBox", Box(game));
-            Run(game, "tap LevelAdMessageBox.YesCommand", "wait 2");
+            game.Run("tap LevelAdMessageBox.YesCommand", "wait 2");
             Assert.Equal("False", game.Execute("show LevelNodeViewModel.NodeList[1].IsLocked"));
             Assert.Equal(diamonds + 1, Diamonds(game));
         }
@@ -126,17 +126,17 @@ namespace Game.Tests
             var game = NewGame();
             EnterFirstChapter(game);
             WinFirstLevel(game);
-            Run(game, "tap LevelNodeViewModel.BackCommand", "wait 4");
+            game.Run("tap LevelNodeViewModel.BackCommand", "wait 4");
             Assert.Equal("UnlockDone", game.Execute("show ChapterViewModel.LevelChapterList[0].UnlockState"));
-            Run(game, "tap ChapterViewModel.LevelChapterList[0].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 3");
+            game.Run("tap ChapterViewModel.LevelChapterList[0].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 3");
             Assert.Equal("EndlessForePanel", Menu(game));
             Assert.Equal("Tries left: 3", game.Execute("show EndlessLevelViewModel.RemainChallenge"));
 
-            Run(game, "tap EndlessLevelViewModel.StartGameCommand");
+            game.Run("tap EndlessLevelViewModel.StartGameCommand");
             for (int level = 1; level <= 3; level++)
             {
                 WaitFor(game, "GamePlayStateController.SceneName", "Level " + level, 20);
-                Run(game, "wait 2");
+                game.Run("wait 2");
                 WinMap2OrMap3(game);
             }
             WaitFor(game, "GamePlayStateController.SceneName", "Level 4", 20);
@@ -145,25 +145,25 @@ namespace Game.Tests
             WaitFor(game, "GamePlayStateController.EnableSuccessView", "True", 130);
             // 2 per level passed, and 1 for the native ad of the result view.
             Assert.Equal(diamonds + 7, int.Parse(game.Execute("show InGameShopViewModel.GoldCount")));
-            Run(game, "tap InGameCardController.MainMenu", "wait 5");
+            game.Run("tap InGameCardController.MainMenu", "wait 5");
             Assert.Equal("3", game.Execute("show EndlessLevelViewModel.RecordLevel"));
             diamonds = Diamonds(game);
-            Run(game, "tap EndlessLevelViewModel.MissionList[1].ClaimCommand");
+            game.Run("tap EndlessLevelViewModel.MissionList[1].ClaimCommand");
             Assert.Equal(diamonds, Diamonds(game));
-            Run(game, "tap EndlessLevelViewModel.MissionList[0].ClaimCommand", "wait 1");
+            game.Run("tap EndlessLevelViewModel.MissionList[0].ClaimCommand", "wait 1");
             Assert.Equal(diamonds + 10, Diamonds(game));
             Assert.Equal("True", game.Execute("show EndlessLevelViewModel.MissionList[0].IsGetAward"));
 
-            Run(game, "tap EndlessLevelViewModel.StartGameCommand", "wait 4");
+            game.Run("tap EndlessLevelViewModel.StartGameCommand", "wait 4");
             for (int retry = 0; retry < 2; retry++)
             {
-                Run(game, "tap GamePauseMenuViewModel.ExitGame", "wait 5");
+                game.Run("tap GamePauseMenuViewModel.ExitGame", "wait 5");
                 Assert.Equal("True", game.Execute("show GamePlayStateController.EnableFailView"));
-                Run(game, "tap InGameCardController.ResetLevel", "wait 5");
+                game.Run("tap InGameCardController.ResetLevel", "wait 5");
             }
-            Run(game, "tap GamePauseMenuViewModel.ExitGame", "wait 5", "tap InGameCardController.ResetLevel", "wait 2");
+            game.Run("tap GamePauseMenuViewModel.ExitGame", "wait 5", "tap InGameCardController.ResetLevel", "wait 2");
             Assert.Equal("EndlessChallengeMessageBox", Box(game));
-            Run(game, "tap InGameChallengeCountViewModel.NoCommand", "wait 5");
+            game.Run("tap InGameChallengeCountViewModel.NoCommand", "wait 5");
             Assert.Equal("Tries left: 0", game.Execute("show EndlessLevelViewModel.RemainChallenge"));
         }
 
@@ -173,26 +173,26 @@ namespace Game.Tests
         public void DailyLevelsWonWithThreeStarsPayTheirRewardAndItsAdDoubleOnce()
         {
             var game = NewGame();
-            Run(game, "tap DailyLevelViewModel.DoubleCommand");
+            game.Run("tap DailyLevelViewModel.DoubleCommand");
             Assert.Equal("Mission not done", game.Execute("show ToastViewModel.GeneralText"));
             Assert.Equal("Play", game.Execute("show DailyLevelViewModel.StartLevelFormat"));
 
-            Run(game, "tap DailyLevelViewModel.ClaimCommand", "wait 4");
+            game.Run("tap DailyLevelViewModel.ClaimCommand", "wait 4");
             Assert.Equal("Daily Puzzle", game.Execute("show GamePlayStateController.SceneName"));
             Assert.StartsWith("rotated", game.Execute("click 2 1"));
-            Run(game, "wait 12", "tap InGameCardController.NextLevel", "wait 5");
+            game.Run("wait 12", "tap InGameCardController.NextLevel", "wait 5");
             Assert.StartsWith("rotated", game.Execute("click 2 1"));
-            Run(game, "wait 12");
+            game.Run("wait 12");
             Assert.Equal("3", game.Execute("show GameData.StarCount"));
-            Run(game, "tap InGameCardController.NextLevel", "wait 5");
+            game.Run("tap InGameCardController.NextLevel", "wait 5");
             Assert.Equal("Claim", game.Execute("show DailyLevelViewModel.StartLevelFormat"));
 
             int diamonds = Diamonds(game);
-            Run(game, "tap DailyLevelViewModel.ClaimCommand", "wait 1");
+            game.Run("tap DailyLevelViewModel.ClaimCommand", "wait 1");
             Assert.Equal(diamonds + 20, Diamonds(game));
-            Run(game, "tap DailyLevelViewModel.DoubleCommand", "wait 2");
+            game.Run("tap DailyLevelViewModel.DoubleCommand", "wait 2");
             Assert.Equal(diamonds + 40, Diamonds(game));
-            Run(game, "tap DailyLevelViewModel.DoubleCommand", "tap DailyLevelViewModel.ClaimCommand");
+            game.Run("tap DailyLevelViewModel.DoubleCommand", "tap DailyLevelViewModel.ClaimCommand");
             Assert.Equal(diamonds + 40, Diamonds(game));
             Assert.Equal("Done", game.Execute("show ToastViewModel.GeneralText"));
         }
@@ -202,8 +202,8 @@ namespace Game.Tests
         /// </summary>
         private static FreshGame NewGame()
         {
-            var game = new FreshGame(Directory.CreateTempSubdirectory().FullName);
-            Run(game, "wait 1");
+            var game = FreshGame.NewPlayer();
+            game.Run("wait 1");
             return game;
         }
 
@@ -212,20 +212,20 @@ namespace Game.Tests
         /// </summary>
         private static void TurnTo(FreshGame game, int index)
         {
-            Run(game, "set ChapterViewModel.SelectingItemIndex " + index, "set ChapterViewModel.SelectedItemIndex " + index);
+            game.Run("set ChapterViewModel.SelectingItemIndex " + index, "set ChapterViewModel.SelectedItemIndex " + index);
         }
 
         private static void EnterFirstChapter(FreshGame game)
         {
-            Run(game, "tap " + FirstChapter + ".SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2");
+            game.Run("tap " + FirstChapter + ".SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2");
         }
 
         // Level 1 (Map_01): three stars; its card sends the result screen's next button to the level nodes.
         private static void WinFirstLevel(FreshGame game)
         {
-            Run(game, "tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
+            game.Run("tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
             Assert.EndsWith("connected to the goal", game.Execute("drag 2 2 Up"));
-            Run(game, "wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6", "tap InGameCardController.NextLevel", "wait 4");
+            game.Run("wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6", "tap InGameCardController.NextLevel", "wait 4");
         }
 
         private static void WinMap3(FreshGame game)
@@ -255,7 +255,7 @@ namespace Game.Tests
         {
             for (int i = 0; i < seconds * 2 && game.Execute("show " + path) != value; i++)
             {
-                Run(game, "wait 0.5");
+                game.Run("wait 0.5");
             }
             Assert.Equal(value, game.Execute("show " + path));
         }
@@ -281,15 +281,6 @@ namespace Game.Tests
         {
             return game.Assemblies.First(a => a.GetName().Name == "Game").GetType(name);
         }
-
-        private static void Run(FreshGame game, params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                string output = game.Execute(line);
-                Assert.True(output == null || output == "ok", line + ": " + output);
-            }
-        }
     }
 
     /// <summary>
@@ -302,23 +293,8 @@ namespace Game.Tests
         [Fact]
         public void ChapterThenPageThenFirstLevelThenNextLevel()
         {
-            EngineHost.Reset();
-            EngineHost.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            var go = new GameObject("EncryptionService");
-            go.SetActive(false);
-            var encryption = go.AddComponent<EncryptionService>();
-            encryption.password = "test password";
-            encryption.passwordSalt = "test salt";
-            encryption.ivPassword = "test iv";
-            encryption.ivSalt = "test iv salt";
-            encryption.keySize = 32;
-            encryption.ivSize = 16;
-            go.SetActive(true);
+            ServerTests.Setup();
             new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-            if (NetworkCore.Instance.Client == null)
-            {
-                NetworkCore.Instance.Init();
-            }
             new LocalServer().Init();
             var server = LocalServerService.Instance;
             server.BeginGame();

@@ -27,7 +27,7 @@ namespace Game.Tests
 
             var again = new FreshGame(data);
             TurnToFirstChapter(again);
-            Run(again, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand");
+            again.Run("tap ChapterViewModel.LevelChapterList[1].SelectedCommand");
             Assert.Equal("3", again.Execute("show " + FirstPage + "[0].NodeStarNumber"));
             Assert.Equal("False", again.Execute("show " + FirstPage + "[1].IsLocked"));
         }
@@ -44,10 +44,10 @@ namespace Game.Tests
 
             var again = new FreshGame(data);
             TurnToFirstChapter(again);
-            Run(again, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap " + FirstPage + "[1].SelectCommand", "wait 4");
-            Run(again, "wait 5");
+            again.Run("tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap " + FirstPage + "[1].SelectCommand", "wait 4");
+            again.Run("wait 5");
             Assert.Equal("False", again.Execute("show GamePlayStateController.EnableFailView"));
-            Run(again, "wait 8");
+            again.Run("wait 8");
             Assert.Equal("True", again.Execute("show GamePlayStateController.EnableFailView"));
             Assert.Equal("The walker fell", again.Execute("show InGameCardController.FailReason"));
         }
@@ -83,7 +83,7 @@ namespace Game.Tests
             Assert.Equal("moved to (1,3); lit (1,1) (1,2)", game.Execute("drag 2 3 Up"));
             Assert.Equal("moved to (2,3); lit (1,1) (1,2)", game.Execute("drag 1 3 Down"));
             Assert.Equal("moved to (2,2); lit (1,1) (1,2) (2,1) (2,2), connected to the goal", game.Execute("drag 2 3 Left"));
-            Run(game, "wait 10");
+            game.Run("wait 10");
             Assert.Equal("0", game.Execute("show GameData.StarCount"));
             Assert.Equal("True", game.Execute("show GamePlayStateController.EnableFailView"));
             // Reaching the goal short of a star fails the target; a fall would say so.
@@ -95,7 +95,7 @@ namespace Game.Tests
             Enter(game);
             Assert.Equal("moved to (1,2); lit (1,1) (1,2) (1,3), connected to the goal", game.Execute("drag 2 2 Up"));
             // The first fragment picked up opens its panel and pauses the level until it is closed.
-            Run(game, "wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6");
+            game.Run("wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6");
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Game.Tests
         /// </summary>
         private static void Enter(FreshGame game)
         {
-            Run(game, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand",
+            game.Run("tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand",
                 "wait 2", "tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
         }
 
@@ -112,16 +112,7 @@ namespace Game.Tests
         /// </summary>
         private static void TurnToFirstChapter(FreshGame game)
         {
-            Run(game, "wait 3", "set ChapterViewModel.SelectingItemIndex 1", "set ChapterViewModel.SelectedItemIndex 1");
-        }
-
-        private static void Run(FreshGame game, params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                string output = game.Execute(line);
-                Assert.True(output == null || output == "ok", line + ": " + output);
-            }
+            game.Run("wait 3", "set ChapterViewModel.SelectingItemIndex 1", "set ChapterViewModel.SelectedItemIndex 1");
         }
     }
 }

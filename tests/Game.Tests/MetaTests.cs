@@ -17,20 +17,20 @@ namespace Game.Tests
         [Fact]
         public void PetIsPreviewedBoughtWithDiamondsAndEquippedButOnePricedInMoneyIsRefused()
         {
-            var game = Start();
-            Run(game, "tap MainMenuViewModel.CharacterCommand", "tap AvaterViewModel.PetCommand", "tap PetViewModel.PetItems[1].SelectCommond");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap MainMenuViewModel.CharacterCommand", "tap AvaterViewModel.PetCommand", "tap PetViewModel.PetItems[1].SelectCommond");
             Assert.Equal("Dog", game.Execute("show PetViewModel.CurrentName"));
             Assert.Equal("Pet_B(Clone)", Member(Member(Static(game, "UIModelManager", "Instance"), "modelItemArray[3]"), "model.name"));
 
-            Run(game, "tap PetViewModel.ClickCommand");
+            game.Run("tap PetViewModel.ClickCommand");
             Assert.Equal("51", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("Use", game.Execute("show PetViewModel.PaymentFormat"));
-            Run(game, "tap PetViewModel.ClickCommand");
+            game.Run("tap PetViewModel.ClickCommand");
             Assert.Equal("Pet_B", game.Execute("show PlayerInfo.PlayerMsg.SelectedPet"));
             Assert.Equal("In use", game.Execute("show PetViewModel.PaymentFormat"));
 
             // Pet_D costs real money: the server refuses it, nothing is charged or granted.
-            Run(game, "tap PetViewModel.PetItems[3].SelectCommond", "tap PetViewModel.ClickCommand");
+            game.Run("tap PetViewModel.PetItems[3].SelectCommond", "tap PetViewModel.ClickCommand");
             Assert.Equal("51", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("False", game.Execute("show PetViewModel.PetItems[3].IsOwn"));
         }
@@ -38,29 +38,29 @@ namespace Game.Tests
         [Fact]
         public void AvatarIsBoughtEquippedUnlockedByAdsOrSentToItsRouteAndLosesItsNewFlagOnLeaving()
         {
-            var game = Start();
-            Run(game, "tap MainMenuViewModel.CharacterCommand", "set AvaterViewModel.SelectedItemIndex 1", "tap AvaterViewModel.BuyCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap MainMenuViewModel.CharacterCommand", "set AvaterViewModel.SelectedItemIndex 1", "tap AvaterViewModel.BuyCommand");
             Assert.Equal("1", game.Execute("show PlayerInfo.Diamond"));
             // Owned: a second buy is refused and charges nothing.
-            Run(game, "tap AvaterViewModel.BuyCommand", "tap AvaterViewModel.EquipCommand");
+            game.Run("tap AvaterViewModel.BuyCommand", "tap AvaterViewModel.EquipCommand");
             Assert.Equal("1", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("Char_Boy", game.Execute("show PlayerInfo.PlayerMsg.SelectedCharacter"));
             Assert.Equal("3", game.Execute("show AvaterViewModel.BuyButtonType"));
 
             // The snowman needs three ads.
-            Run(game, "set AvaterViewModel.SelectedItemIndex 2", "tap AvaterViewModel.AdBuyCommand", "tap AvaterViewModel.AdBuyCommand");
+            game.Run("set AvaterViewModel.SelectedItemIndex 2", "tap AvaterViewModel.AdBuyCommand", "tap AvaterViewModel.AdBuyCommand");
             Assert.Equal("2/3", game.Execute("show AvaterViewModel.PlayAdCount"));
             Assert.Equal("1", game.Execute("show AvaterViewModel.BuyButtonType"));
-            Run(game, "tap AvaterViewModel.AdBuyCommand");
+            game.Run("tap AvaterViewModel.AdBuyCommand");
             Assert.Equal("2", game.Execute("show AvaterViewModel.BuyButtonType"));
 
-            Run(game, "set AvaterViewModel.SelectedItemIndex 4", "tap AvaterViewModel.BuyCommand");
+            game.Run("set AvaterViewModel.SelectedItemIndex 4", "tap AvaterViewModel.BuyCommand");
             Assert.Equal("DialyRewardMessageBox", Member(Static(game, "MessageBoxManager", "Instance"), "CurrentOpenMSG"));
-            Run(game, "tap DailyRewardViewModel.BackCommand", "set AvaterViewModel.SelectedItemIndex 3", "tap AvaterViewModel.BuyCommand");
+            game.Run("tap DailyRewardViewModel.BackCommand", "set AvaterViewModel.SelectedItemIndex 3", "tap AvaterViewModel.BuyCommand");
             Assert.Equal("ShopPanel", CurrentMenu(game));
-            Run(game, "tap ShopViewModel.BackCommand", "set AvaterViewModel.SelectedItemIndex 2");
+            game.Run("tap ShopViewModel.BackCommand", "set AvaterViewModel.SelectedItemIndex 2");
             Assert.Equal("True", game.Execute("show AvaterViewModel.CharacterItemList[2].IsNew"));
-            Run(game, "tap AvaterViewModel.BackCommand");
+            game.Run("tap AvaterViewModel.BackCommand");
             Assert.Equal("False", game.Execute("show AvaterViewModel.CharacterItemList[2].IsNew"));
         }
 
@@ -69,23 +69,23 @@ namespace Game.Tests
         {
             string data = Directory.CreateTempSubdirectory().FullName;
             var game = new FreshGame(data);
-            Run(game, "tap MainMenuViewModel.PokedexCommand", "tap PokedexViewModel.ChangeCardCommand");
+            game.Run("tap MainMenuViewModel.PokedexCommand", "tap PokedexViewModel.ChangeCardCommand");
             Assert.Equal("Card", game.Execute("show PokedexViewModel.ItemType"));
-            Run(game, "tap PokedexViewModel.ChapterACardList[0].SelectCommand");
+            game.Run("tap PokedexViewModel.ChapterACardList[0].SelectCommand");
             Assert.Equal("True", game.Execute("show NewCollectItemViewModel.EnableCollectView"));
             Assert.Equal("Card 1", game.Execute("show NewCollectItemViewModel.ItemName"));
-            Run(game, "tap NewCollectItemViewModel.ExitPanelCommand", "tap PokedexViewModel.ChangeTabCommand");
+            game.Run("tap NewCollectItemViewModel.ExitPanelCommand", "tap PokedexViewModel.ChangeTabCommand");
             Assert.Equal("Item", game.Execute("show PokedexViewModel.ItemType"));
 
             // No card yet: the page's story stays shut.
-            Run(game, "tap PokedexViewModel.BackCommand", "tap ChapterViewModel.LevelChapterList[1].SelectedCommand",
+            game.Run("tap PokedexViewModel.BackCommand", "tap ChapterViewModel.LevelChapterList[1].SelectedCommand",
                 "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2", "tap LevelNodeViewModel.CardStoryCommand");
             Assert.Equal("Collect the cards first", game.Execute("show ToastViewModel.GeneralText"));
             WinFirstLevel(game);
             game.Execute("quit");
 
             game = new FreshGame(data);
-            Run(game, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "wait 2", "tap LevelNodeViewModel.CardStoryCommand", "wait 3");
+            game.Run("tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "wait 2", "tap LevelNodeViewModel.CardStoryCommand", "wait 3");
             Assert.Equal("Story_01", game.Execute("show CardStoryViewModel.CurrentStoryList[0].ItemID"));
             // The director built the script's stage, placed the card's actor (hidden until its story text is read) and
             // gave the input back.
@@ -107,7 +107,7 @@ namespace Game.Tests
         {
             string data = Directory.CreateTempSubdirectory().FullName;
             var game = new FreshGame(data);
-            Run(game, "tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.SwitchEffectCommand", "tap GameSettingViewModel.SwitchSoundCommand");
+            game.Run("tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.SwitchEffectCommand", "tap GameSettingViewModel.SwitchSoundCommand");
             object audio = Static(game, "GameAudioManager", "GetInstance()");
             Assert.Equal(true, Member(audio, "loopBgm.mute"));
             Assert.Equal(true, Member(audio, "isSoundMute"));
@@ -125,14 +125,14 @@ namespace Game.Tests
             string data = Directory.CreateTempSubdirectory().FullName;
             var game = new FreshGame(data);
             Assert.Equal("English", game.Execute("show GameSettingViewModel.Language"));
-            Run(game, "tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.NextLanguageCommand");
+            game.Run("tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.NextLanguageCommand");
             Assert.Equal("简体中文", game.Execute("show GameSettingViewModel.Language"));
             Assert.Equal("[CHS] The First Book", game.Execute("show ChapterViewModel.ChapterName"));
             game.Execute("quit");
 
             var again = new FreshGame(data);
             Assert.Equal("[CHS] The First Book", again.Execute("show ChapterViewModel.ChapterName"));
-            Run(again, "tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.NextLanguageCommand");
+            again.Run("tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.NextLanguageCommand");
             Assert.Equal("English", again.Execute("show GameSettingViewModel.Language"));
         }
 
@@ -140,13 +140,13 @@ namespace Game.Tests
         [Fact]
         public void TextMissingFromTheLanguageFileIsNullNotAnotherLanguagesText()
         {
-            var game = Start();
+            var game = FreshGame.NewPlayer();
             string resources = CopyResources(game);
             string chs = Path.Combine(resources, "Data", "Client", "Languages_CHS.json");
             File.WriteAllLines(chs, File.ReadAllLines(chs).Where(line => !line.Contains("\"id\": 2010,")));
             Assert.Equal("Dog", game.Execute("show PetViewModel.PetItems[1].Name"));
 
-            Run(game, "tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.NextLanguageCommand");
+            game.Run("tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.NextLanguageCommand");
             Assert.Equal("[CHS] Cat", game.Execute("show PetViewModel.PetItems[0].Name"));
             Assert.Equal("null", game.Execute("show PetViewModel.PetItems[1].Name"));
         }
@@ -157,11 +157,11 @@ namespace Game.Tests
         {
             string data = Directory.CreateTempSubdirectory().FullName;
             var game = new FreshGame(data);
-            Run(game, "tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.RestoreCommand", "tap GameSettingViewModel.FAQCommand",
+            game.Run("tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.RestoreCommand", "tap GameSettingViewModel.FAQCommand",
                 "tap GameSettingViewModel.ContactUsCommand", "tap GameSettingViewModel.RateCommand");
             Assert.Equal("101", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("Guest", game.Execute("show GameSettingViewModel.FacebookName"));
-            Run(game, "tap GameSettingViewModel.FacebookLoginCommand");
+            game.Run("tap GameSettingViewModel.FacebookLoginCommand");
             Assert.Equal("151", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("Local User", game.Execute("show GameSettingViewModel.FacebookName"));
             Assert.Equal("cannot", game.Execute("tap GameSettingViewModel.FacebookLoginCommand"));
@@ -169,7 +169,7 @@ namespace Game.Tests
 
             var again = new FreshGame(data);
             Assert.Equal("152", again.Execute("show PlayerInfo.Diamond"));
-            Run(again, "tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.FacebookLoginCommand");
+            again.Run("tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.FacebookLoginCommand");
             Assert.Equal("Local User", again.Execute("show GameSettingViewModel.FacebookName"));
             Assert.Equal("152", again.Execute("show PlayerInfo.Diamond"));
         }
@@ -177,22 +177,22 @@ namespace Game.Tests
         [Fact]
         public void RankSignsInAndReadsBackTheStoryScoreReportedAfterALevel()
         {
-            var game = Start();
-            Run(game, "tap MainMenuViewModel.OpenRankCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap MainMenuViewModel.OpenRankCommand");
             Assert.Equal("False", game.Execute("show RankViewModel.IsAuthenticating"));
             Assert.Equal("count 0", game.Execute("show RankViewModel.ViewList"));
-            Run(game, "tap RankViewModel.EndlessCommand");
+            game.Run("tap RankViewModel.EndlessCommand");
             Assert.Equal("False", game.Execute("show RankViewModel.IsEndlessMode"));
             Assert.Equal("Not open yet", game.Execute("show ToastViewModel.GeneralText"));
 
-            Run(game, "tap RankViewModel.BackCommand", "tap ChapterViewModel.LevelChapterList[1].SelectedCommand",
+            game.Run("tap RankViewModel.BackCommand", "tap ChapterViewModel.LevelChapterList[1].SelectedCommand",
                 "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2");
             WinFirstLevel(game);
-            Run(game, "tap MainMenuViewModel.OpenRankCommand");
+            game.Run("tap MainMenuViewModel.OpenRankCommand");
             Assert.Equal("This week", game.Execute("show RankViewModel.RankTitle"));
             Assert.Equal("1", game.Execute("show RankViewModel.ViewList[0].UserScore"));
             Assert.Equal("True", game.Execute("show RankViewModel.ViewList[0].IsLocalUser"));
-            Run(game, "tap RankViewModel.SwipeRightCommand");
+            game.Run("tap RankViewModel.SwipeRightCommand");
             Assert.Equal("AllTime", game.Execute("show RankViewModel.LeaderboardTimeScope"));
             Assert.Equal("1", game.Execute("show RankViewModel.ViewList[0].UserScore"));
         }
@@ -200,12 +200,12 @@ namespace Game.Tests
         [Fact]
         public void GooglePlayButtonSignsInAndOutAndAchievementsNeedASignIn()
         {
-            var game = Start();
-            Run(game, "tap MainMenuViewModel.GameCenterCommand", "tap GooglePlayViewModel.AchievementCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap MainMenuViewModel.GameCenterCommand", "tap GooglePlayViewModel.AchievementCommand");
             Assert.Equal("Could not sign in to Google Play", game.Execute("show ToastViewModel.GeneralText"));
-            Run(game, "tap GooglePlayViewModel.LoginCommand");
+            game.Run("tap GooglePlayViewModel.LoginCommand");
             Assert.Equal("Sign out", game.Execute("show GooglePlayViewModel.SignInText"));
-            Run(game, "tap GooglePlayViewModel.LoginCommand");
+            game.Run("tap GooglePlayViewModel.LoginCommand");
             Assert.Equal("Sign in", game.Execute("show GooglePlayViewModel.SignInText"));
         }
 
@@ -229,15 +229,15 @@ namespace Game.Tests
         [Fact]
         public void FacebookInvitePaysThenCountsDownAndSharePaysOnce()
         {
-            var game = Start();
-            Run(game, "tap FacebookViewModel.InviteCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap FacebookViewModel.InviteCommand");
             Assert.Equal("111", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("False", game.Execute("show FacebookViewModel.CanInvite"));
             Assert.StartsWith("00:59:", game.Execute("show FacebookViewModel.InviteCountDown"));
-            Run(game, "tap FacebookViewModel.InviteCommand", "tap FacebookViewModel.ShareCommand");
+            game.Run("tap FacebookViewModel.InviteCommand", "tap FacebookViewModel.ShareCommand");
             Assert.Equal("116", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("False", game.Execute("show FacebookViewModel.CanRewardShare"));
-            Run(game, "tap FacebookViewModel.ShareCommand");
+            game.Run("tap FacebookViewModel.ShareCommand");
             Assert.Equal("116", game.Execute("show PlayerInfo.Diamond"));
         }
 
@@ -246,13 +246,13 @@ namespace Game.Tests
         {
             string data = Directory.CreateTempSubdirectory().FullName;
             var game = new FreshGame(data);
-            Run(game, "tap FacebookViewModel.ShareCommand");
+            game.Run("tap FacebookViewModel.ShareCommand");
             PressBackUntilTheExitBoxOpens(game);
-            Run(game, "tap ExitGameMessageBox.NoCommand");
+            game.Run("tap ExitGameMessageBox.NoCommand");
             Assert.Equal(false, ExitBoxOpen(game));
             Assert.Equal(false, Static(game, "UnityEngine.EngineHost", "QuitRequested"));
             PressBackUntilTheExitBoxOpens(game);
-            Run(game, "tap ExitGameMessageBox.YesCommand");
+            game.Run("tap ExitGameMessageBox.YesCommand");
             Assert.Equal(true, Static(game, "UnityEngine.EngineHost", "QuitRequested"));
             // What the program does once the game has asked to quit.
             game.Execute("quit");
@@ -264,49 +264,33 @@ namespace Game.Tests
         [Fact]
         public void DebugWindowButtonsActOnTheRunningGame()
         {
-            var game = Start();
-            Run(game, "gui CHS", "gui Authenticate", "tap MainMenuViewModel.GameCenterCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("gui CHS", "gui Authenticate", "tap MainMenuViewModel.GameCenterCommand");
             Assert.Equal("简体中文", game.Execute("show GameSettingViewModel.Language"));
             Assert.Equal("[CHS] Sign out", game.Execute("show GooglePlayViewModel.SignInText"));
 
-            Run(game, "gui Play");
+            game.Run("gui Play");
             Assert.Equal(true, Member(Static(game, "RippleEffect", "Instance"), "enabled"));
-            Run(game, "gui Push ShopPanel", "gui Save", "gui Pop");
+            game.Run("gui Push ShopPanel", "gui Save", "gui Pop");
             object screens = Static(game, "ScreenManagerEx", "Instance");
             Assert.Equal(0, Member(screens, "StateStackCount"));
-            Run(game, "gui Load 0");
+            game.Run("gui Load 0");
             Assert.Equal(1, Member(screens, "StateStackCount"));
 
             object clipboard = Static(game, "UnityEngine.Object", "FindObjectOfType(SystemUtilityDebug)");
             Set(clipboard, "content", "copied");
-            Run(game, "gui Copy");
+            game.Run("gui Copy");
             Set(clipboard, "content", "");
-            Run(game, "gui Paste");
+            game.Run("gui Paste");
             Assert.Equal("copied", Member(clipboard, "content"));
 
-            Run(game, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2", "gui Next Page", "wait 2");
+            game.Run("tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2", "gui Next Page", "wait 2");
             Assert.Equal("2/2", game.Execute("show LevelNodeViewModel.PageNumberDesc"));
 
-            Run(game, "network-debug", "gui Connect");
+            game.Run("network-debug", "gui Connect");
             Assert.Equal("Connecting", Member(Static(game, "ConnectionController", "Instance"), "CurrentState").ToString());
-            Run(game, "gui Disconnect");
+            game.Run("gui Disconnect");
             Assert.Equal("Disconnected", Member(Static(game, "ConnectionController", "Instance"), "CurrentState").ToString());
-        }
-
-        private static FreshGame Start()
-        {
-            var game = new FreshGame(Directory.CreateTempSubdirectory().FullName);
-            Assert.True(game.AtMainMenu);
-            return game;
-        }
-
-        private static void Run(FreshGame game, params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                string output = game.Execute(line);
-                Assert.True(output == null || output == "ok", line + ": " + output);
-            }
         }
 
         /// <summary>
@@ -315,9 +299,9 @@ namespace Game.Tests
         /// </summary>
         private static void WinFirstLevel(FreshGame game)
         {
-            Run(game, "tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
+            game.Run("tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
             Assert.EndsWith("connected to the goal", game.Execute("drag 2 2 Up"));
-            Run(game, "wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6", "tap InGameCardController.MainMenu", "wait 4");
+            game.Run("wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6", "tap InGameCardController.MainMenu", "wait 4");
         }
 
         /// <summary>
@@ -328,7 +312,7 @@ namespace Game.Tests
         {
             for (int i = 0; i < 20 && !(bool)ExitBoxOpen(game); i++)
             {
-                Run(game, "key Escape");
+                game.Run("key Escape");
             }
             Assert.Equal("Quit", game.Execute("show ExitGameMessageBox.TitleText"));
         }

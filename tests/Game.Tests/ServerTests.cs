@@ -17,6 +17,14 @@ namespace Game.Tests
     {
         public ServerTests()
         {
+            Setup();
+        }
+
+        /// <summary>
+        /// A clean engine with the scene values the save codec needs and a network client for the sync buffers.
+        /// </summary>
+        public static void Setup()
+        {
             EngineHost.Reset();
             EngineHost.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
             var go = new GameObject("EncryptionService");

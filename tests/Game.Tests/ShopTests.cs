@@ -17,22 +17,22 @@ namespace Game.Tests
         [Fact]
         public void ShopChargesDiamondsGrantsItemsAndRealMoneyGrantsNothing()
         {
-            var game = Start();
-            Run(game, "tap MainMenuViewModel.ShopCommand", "tap ShopViewModel.HintItemList[0].BuyCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap MainMenuViewModel.ShopCommand", "tap ShopViewModel.HintItemList[0].BuyCommand");
             Assert.Equal("71", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("6", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
 
             // The free one-time package (+50) leaves the list once bought.
-            Run(game, "tap ShopViewModel.PackageItemList[3].BuyCommand");
+            game.Run("tap ShopViewModel.PackageItemList[3].BuyCommand");
             Assert.Equal("121", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("count 5", game.Execute("show ShopViewModel.PackageItemList").Split('\n')[0]);
 
             // The hint package (80): 5 hints, 5 steps, 5 hourglasses.
-            Run(game, "tap ShopViewModel.PackageItemList[0].BuyCommand");
+            game.Run("tap ShopViewModel.PackageItemList[0].BuyCommand");
             Assert.Equal("41", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("11", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
 
-            Run(game, "tap ShopViewModel.DiamondItemList[0].BuyCommand");
+            game.Run("tap ShopViewModel.DiamondItemList[0].BuyCommand");
             Assert.Equal("Not paid", game.Execute("show ToastViewModel.GeneralText"));
             Assert.Equal("41", game.Execute("show PlayerInfo.Diamond"));
         }
@@ -40,17 +40,17 @@ namespace Game.Tests
         [Fact]
         public void ShortOfDiamondsOpensQuickTopUpWhichTheStoreLeavesUnpaid()
         {
-            var game = Start();
-            Run(game, "tap MainMenuViewModel.ShopCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap MainMenuViewModel.ShopCommand");
             for (int i = 0; i < 4; i++)
             {
-                Run(game, "tap ShopViewModel.HintItemList[0].BuyCommand");
+                game.Run("tap ShopViewModel.HintItemList[0].BuyCommand");
             }
             Assert.Equal("11", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("12", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
             Assert.Equal("You need 19 diamonds and have 11.", game.Execute("show QuickPaymentViewModel.Description"));
 
-            Run(game, "tap QuickPaymentViewModel.BuyCommand");
+            game.Run("tap QuickPaymentViewModel.BuyCommand");
             Assert.Equal("Not paid", game.Execute("show ToastViewModel.GeneralText"));
             Assert.Equal("11", game.Execute("show PlayerInfo.Diamond"));
         }
@@ -58,7 +58,7 @@ namespace Game.Tests
         [Fact]
         public void SpecialOffersAreShownBoughtOnceAndTheFatherGiftIsMarkedViewed()
         {
-            var game = Start();
+            var game = FreshGame.NewPlayer();
             Assert.Equal("True", game.Execute("show MainMenuViewModel.EnableChildGift"));
             Assert.Equal("True", game.Execute("show MainMenuViewModel.EnableFatherGift"));
             Assert.Equal(DateTime.Today, ((DateTime)Field(Server(game), "player", "FatherPackageTime")).Date);
@@ -66,16 +66,16 @@ namespace Game.Tests
             // Each offer is priced as its own product: the spring sale pack and the spring gift pack.
             Assert.Equal("$ 0.99", game.Execute("show ChildGiftViewModel.PaymentFormat"));
             Assert.Equal("$ 1.99", game.Execute("show FatherGiftViewModel.PaymentFormat"));
-            Run(game, "tap ChildGiftViewModel.BuyCommand");
+            game.Run("tap ChildGiftViewModel.BuyCommand");
             Assert.Equal("Not paid", game.Execute("show ToastViewModel.GeneralText"));
-            Run(game, "tap FatherGiftViewModel.BuyCommand");
+            game.Run("tap FatherGiftViewModel.BuyCommand");
             Assert.Equal("101", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("True", game.Execute("show ChildGiftViewModel.EnableBuy"));
 
-            Run(game, "tap CompensateGiftViewModel.BuyCommand");
+            game.Run("tap CompensateGiftViewModel.BuyCommand");
             Assert.Equal("151", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("False", game.Execute("show CompensateGiftViewModel.EnableBuy"));
-            Run(game, "tap CompensateGiftViewModel.BuyCommand");
+            game.Run("tap CompensateGiftViewModel.BuyCommand");
             Assert.Equal("151", game.Execute("show PlayerInfo.Diamond"));
         }
 
@@ -83,27 +83,27 @@ namespace Game.Tests
         [Fact]
         public void GachaboxesNeedLevelStarsOrTheStoreAndTheRandomGachaPaysItsEntry()
         {
-            var game = Start();
-            Run(game, "tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2");
             WinFirstLevel(game);
-            Run(game, "wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6");
+            game.Run("wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6");
             // The six entries are all shown, in a random order; the hourglass is the one to pick.
             int still = Enumerable.Range(0, 6).First(i => game.Execute("show RnadomGachaboxViewModel.EntryItems[" + i + "].ItemID") == "Random_Still");
-            Run(game, "tap RnadomGachaboxViewModel.EntryItems[" + still + "].SelectCommand", "wait 3", "tap GamePauseMenuViewModel.ExitGame", "wait 4");
+            game.Run("tap RnadomGachaboxViewModel.EntryItems[" + still + "].SelectCommand", "wait 3", "tap GamePauseMenuViewModel.ExitGame", "wait 4");
             Assert.Equal("4", game.Execute("show PlayerInfo.PlayerMsg.Still"));
 
             Assert.Equal("3", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.GachaboxStarNumber"));
-            Run(game, "tap GachaboxViewModel.FreeGachaboxCommand");
+            game.Run("tap GachaboxViewModel.FreeGachaboxCommand");
             Assert.Equal("Not enough stars", game.Execute("show ToastViewModel.GeneralText"));
-            Run(game, "tap GachaboxViewModel.PaymentCommand");
+            game.Run("tap GachaboxViewModel.PaymentCommand");
             Assert.Equal("Not paid", game.Execute("show ToastViewModel.GeneralText"));
 
-            Run(game, "tap MainMenuViewModel.LevelPanelCommand", "wait 2");
+            game.Run("tap MainMenuViewModel.LevelPanelCommand", "wait 2");
             WinFirstLevel(game);
-            Run(game, "wait 9", "tap GamePauseMenuViewModel.ExitGame", "wait 4");
+            game.Run("wait 9", "tap GamePauseMenuViewModel.ExitGame", "wait 4");
             Assert.Equal("6", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.GachaboxStarNumber"));
             string before = Items(game);
-            Run(game, "tap GachaboxViewModel.FreeGachaboxCommand");
+            game.Run("tap GachaboxViewModel.FreeGachaboxCommand");
             Assert.Equal("0", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.GachaboxStarNumber"));
             Assert.NotEqual(before, Items(game));
         }
@@ -111,13 +111,13 @@ namespace Game.Tests
         [Fact]
         public void DailyRewardIsClaimedOnceADayAndDoubledAfterAnAd()
         {
-            var game = Start();
-            Run(game, "tap DailyRewardViewModel.AdsSignCommand", "wait 1");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap DailyRewardViewModel.AdsSignCommand", "wait 1");
             Assert.Equal("121", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("1", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.DailyRewardCounter"));
 
             // A second claim today, with or without an ad, is refused.
-            Run(game, "tap DailyRewardViewModel.SignCommand", "tap DailyRewardViewModel.AdsSignCommand", "wait 1");
+            game.Run("tap DailyRewardViewModel.SignCommand", "tap DailyRewardViewModel.AdsSignCommand", "wait 1");
             Assert.Equal("121", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("1", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.DailyRewardCounter"));
         }
@@ -125,31 +125,31 @@ namespace Game.Tests
         [Fact]
         public void MissionsProgressFromKpiEventsAndAreClaimedRefreshedAndFinished()
         {
-            var game = Start();
+            var game = FreshGame.NewPlayer();
             const string list = "show GameStateManager.DailyMissionsItemModelList";
             // Collecting 50 diamonds (daily reward and the free package) completes mission 5, which every day draws.
-            Run(game, "tap DailyRewardViewModel.SignCommand", "tap CompensateGiftViewModel.BuyCommand");
+            game.Run("tap DailyRewardViewModel.SignCommand", "tap CompensateGiftViewModel.BuyCommand");
             int five = Enumerable.Range(0, 3).First(i => game.Execute(list + "[" + i + "].ItemID") == "5");
             Assert.Equal("50/50", game.Execute(list + "[" + five + "].CurrentProgressFormatDesc"));
             Assert.Equal("True", game.Execute(list + "[" + five + "].IsDone"));
 
             // The activity reward needs 20 activity points first.
-            Run(game, "tap DailyMissionsViewModel.ClaimFinishCommand");
+            game.Run("tap DailyMissionsViewModel.ClaimFinishCommand");
             Assert.Equal("False", game.Execute("show DailyMissionActivityMission.IsClaimed"));
-            Run(game, "tap " + list.Substring(5) + "[" + five + "].ClaimCommand");
+            game.Run("tap " + list.Substring(5) + "[" + five + "].ClaimCommand");
             Assert.Equal("171", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("20", game.Execute("show PlayerInfo.PlayerMsg.ActivityValue"));
-            Run(game, "tap DailyMissionsViewModel.ClaimFinishCommand");
+            game.Run("tap DailyMissionsViewModel.ClaimFinishCommand");
             Assert.Equal("181", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("True", game.Execute("show DailyMissionActivityMission.IsClaimed"));
 
             // The drawn buying mission, if any, was done by the package: claim all pays it.
             int done = Enumerable.Range(0, 3).Count(i => game.Execute(list + "[" + i + "].IsDone") == "True");
-            Run(game, "tap DailyMissionsViewModel.ClaimAllCommand");
+            game.Run("tap DailyMissionsViewModel.ClaimAllCommand");
             Assert.Equal((181 + 10 * done).ToString(), game.Execute("show PlayerInfo.Diamond"));
 
             // The refresh (after an ad) draws the unfinished missions again; the claimed one stays.
-            Run(game, "tap DailyMissionsViewModel.RefreshCommand", "wait 1");
+            game.Run("tap DailyMissionsViewModel.RefreshCommand", "wait 1");
             Assert.Equal("count 3", game.Execute(list).Split('\n')[0]);
             Assert.Contains(Enumerable.Range(0, 3), i => game.Execute(list + "[" + i + "].ItemID") == "5" && game.Execute(list + "[" + i + "].IsGetAward") == "True");
         }
@@ -158,33 +158,33 @@ namespace Game.Tests
         [Fact]
         public void FreeRewardIsClaimedOnlyAfterItsCountdown()
         {
-            var game = Start();
-            Run(game, "tap FreeRewardViewModel.ClaimCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap FreeRewardViewModel.ClaimCommand");
             Assert.Equal("111", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("cannot", game.Execute("tap FreeRewardViewModel.ClaimCommand"));
             Assert.Equal("03:59:59", game.Execute("show FreeRewardViewModel.CountDownFormat"));
 
             // The bonus ad of the cycle (+10) shows the countdown again, which the menu polls.
-            Run(game, "tap ViewAdFreeDiamond.ClaimCommand", "wait 1");
+            game.Run("tap ViewAdFreeDiamond.ClaimCommand", "wait 1");
             dynamic state = Field(Server(game), "player", "FreeRewardState");
             state.ClaimTime = state.ClaimTime.AddHours(-4);
-            Run(game, "wait 2", "tap FreeRewardViewModel.ClaimCommand");
+            game.Run("wait 2", "tap FreeRewardViewModel.ClaimCommand");
             Assert.Equal("131", game.Execute("show PlayerInfo.Diamond"));
         }
 
         [Fact]
         public void MonthCardIsBoughtOnlyWhenPaidAndClaimedOnceADay()
         {
-            var game = Start();
+            var game = FreshGame.NewPlayer();
             Assert.Equal("cannot", game.Execute("tap MonthlyViewModel.GetMonthCardRewardCommand"));
-            Run(game, "tap MainMenuViewModel.ShopCommand", "tap ShopViewModel.PackageItemList[5].BuyCommand");
+            game.Run("tap MainMenuViewModel.ShopCommand", "tap ShopViewModel.PackageItemList[5].BuyCommand");
             Assert.Equal("Not paid", game.Execute("show ToastViewModel.GeneralText"));
             Assert.Equal("False", game.Execute("show MonthlyViewModel.IsOwnMonthCard"));
 
             Pay(game, "month_card", null);
             Assert.Equal("True", game.Execute("show MonthlyViewModel.IsOwnMonthCard"));
             Assert.Equal("161", game.Execute("show PlayerInfo.Diamond"));
-            Run(game, "tap MonthlyViewModel.GetMonthCardRewardCommand");
+            game.Run("tap MonthlyViewModel.GetMonthCardRewardCommand");
             Assert.Equal("171", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("cannot", game.Execute("tap MonthlyViewModel.GetMonthCardRewardCommand"));
         }
@@ -192,8 +192,8 @@ namespace Game.Tests
         [Fact]
         public void SubscriptionRewardsOnlyAPaidUnexpiredPurchaseAndIsRefusedWhileHeld()
         {
-            var game = Start();
-            Run(game, "tap SubscriptionViewModel.SubscribeCommand", "wait 1");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap SubscriptionViewModel.SubscribeCommand", "wait 1");
             Assert.Equal("101", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("Expired", game.Execute("show SubscriptionViewModel.BtnState"));
 
@@ -205,7 +205,7 @@ namespace Game.Tests
             Assert.Equal("ON", game.Execute("show SubscriptionViewModel.BtnState"));
 
             // Held: refused before the store is asked, and a paid answer that does not extend it pays nothing.
-            Run(game, "tap SubscriptionViewModel.SubscribeCommand", "wait 1");
+            game.Run("tap SubscriptionViewModel.SubscribeCommand", "wait 1");
             Pay(game, "sub_weekly", week);
             Assert.Equal("151", game.Execute("show PlayerInfo.Diamond"));
         }
@@ -213,9 +213,9 @@ namespace Game.Tests
         [Fact]
         public void WatchedAdPaysItsRewardThenCountsDown()
         {
-            var game = Start();
+            var game = FreshGame.NewPlayer();
             Assert.Equal("True", game.Execute("show ViewAdFreeDiamond.CanViewAd"));
-            Run(game, "tap ViewAdFreeDiamond.ClaimCommand", "wait 1");
+            game.Run("tap ViewAdFreeDiamond.ClaimCommand", "wait 1");
             Assert.Equal("111", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("1", game.Execute("show ViewAdFreeDiamond.ViewAdCount"));
             Assert.Equal("00:29:59", game.Execute("show ViewAdFreeDiamond.CountDownFormat"));
@@ -227,7 +227,7 @@ namespace Game.Tests
         [Fact]
         public void PricesAreAffordableUpToTheBalanceAndSpendTakesThem()
         {
-            var game = Start();
+            var game = FreshGame.NewPlayer();
             dynamic server = Server(game);
             dynamic diamond = Enum.Parse(server.GetType().Assembly.GetType("Gravity.DOB.CurrencyType"), "Diamond");
             Assert.True(server.CanAfford(diamond, 101));
@@ -240,18 +240,18 @@ namespace Game.Tests
         [Fact]
         public void DailyClaimsAreAllowedAgainFromLocalMidnight()
         {
-            var game = Start();
+            var game = FreshGame.NewPlayer();
             dynamic state = Field(Server(game), "player", "FreeRewardState");
-            Run(game, "tap DailyRewardViewModel.SignCommand");
+            game.Run("tap DailyRewardViewModel.SignCommand");
 
             // The claim time the server keeps is moved instead of the clock: at 00:00 it is still today.
             state.DailyRewardClaimTime = DateTime.Today;
-            Run(game, "tap DailyRewardViewModel.SignCommand");
+            game.Run("tap DailyRewardViewModel.SignCommand");
             Assert.Equal("1", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.DailyRewardCounter"));
 
             // Claimed yesterday at 23:59: day 2 (2 hints) is paid.
             state.DailyRewardClaimTime = DateTime.Today.AddMinutes(-1);
-            Run(game, "tap DailyRewardViewModel.SignCommand");
+            game.Run("tap DailyRewardViewModel.SignCommand");
             Assert.Equal("2", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.DailyRewardCounter"));
             Assert.Equal("5", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
         }
@@ -259,7 +259,7 @@ namespace Game.Tests
         [Fact]
         public void PackageIsSoldOnlyInsideItsSaleWindow()
         {
-            var game = Start();
+            var game = FreshGame.NewPlayer();
             dynamic package = ((dynamic)Field(Server(game), "gameData")).GetPackageItemData("CompensateGift");
             dynamic period = Activator.CreateInstance(package.GetType().GetNestedType("ValidityPeriod"));
             package.EnablePeriod = true;
@@ -268,12 +268,12 @@ namespace Game.Tests
             {
                 period.StartDate = DateTime.Now.AddDays(days);
                 period.EndDate = period.StartDate.AddDays(1);
-                Run(game, "tap CompensateGiftViewModel.BuyCommand");
+                game.Run("tap CompensateGiftViewModel.BuyCommand");
                 Assert.Equal("101", game.Execute("show PlayerInfo.Diamond"));
             }
             period.StartDate = DateTime.Now.AddDays(-1);
             period.EndDate = DateTime.Now.AddDays(1);
-            Run(game, "tap CompensateGiftViewModel.BuyCommand");
+            game.Run("tap CompensateGiftViewModel.BuyCommand");
             Assert.Equal("151", game.Execute("show PlayerInfo.Diamond"));
         }
 
@@ -296,40 +296,24 @@ namespace Game.Tests
         [Fact]
         public void AdPricedItemStopsAtItsDailyViewCap()
         {
-            var game = Start();
-            Run(game, "tap MainMenuViewModel.ShopCommand");
+            var game = FreshGame.NewPlayer();
+            game.Run("tap MainMenuViewModel.ShopCommand");
             for (int i = 0; i < 3; i++)
             {
                 Assert.Equal("True", game.Execute("show ShopViewModel.AdHintItemList[0].EnableAdIcon"));
-                Run(game, "tap ShopViewModel.AdHintItemList[0].BuyCommand", "wait 1");
+                game.Run("tap ShopViewModel.AdHintItemList[0].BuyCommand", "wait 1");
             }
             Assert.Equal("6", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
             Assert.Equal("False", game.Execute("show ShopViewModel.AdHintItemList[0].EnableAdIcon"));
             Assert.Equal("cannot", game.Execute("tap ShopViewModel.AdHintItemList[0].BuyCommand"));
             ((dynamic)Server(game)).BuyShopItem(6);
-            Run(game, "wait 1");
+            game.Run("wait 1");
             Assert.Equal("6", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
-        }
-
-        private static FreshGame Start()
-        {
-            var game = new FreshGame(Directory.CreateTempSubdirectory().FullName);
-            Assert.True(game.AtMainMenu);
-            return game;
-        }
-
-        private static void Run(FreshGame game, params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                string output = game.Execute(line);
-                Assert.True(output == null || output == "ok", line + ": " + output);
-            }
         }
 
         private static void WinFirstLevel(FreshGame game)
         {
-            Run(game, "tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
+            game.Run("tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
             Assert.EndsWith("connected to the goal", game.Execute("drag 2 2 Up"));
         }
 
@@ -366,7 +350,7 @@ namespace Game.Tests
             args.expireTime = expireTime;
             dynamic store = Type(game, "Gravity.Platform.ServiceProviderManager").GetProperty("Instance").GetValue(null);
             store.OnPurchaseSucceeded(args);
-            Run(game, "wait 1");
+            game.Run("wait 1");
         }
 
         private static Type Type(FreshGame game, string name)

@@ -31,6 +31,28 @@ namespace Game.Tests
             return (string)program.GetMethod("Execute").Invoke(null, new object[] { line });
         }
 
+        /// <summary>
+        /// A new player at the main menu.
+        /// </summary>
+        public static FreshGame NewPlayer()
+        {
+            var game = new FreshGame(Directory.CreateTempSubdirectory().FullName);
+            Assert.True(game.AtMainMenu);
+            return game;
+        }
+
+        /// <summary>
+        /// Runs each command line; each must print nothing or "ok".
+        /// </summary>
+        public void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                string output = Execute(line);
+                Assert.True(output == null || output == "ok", line + ": " + output);
+            }
+        }
+
         protected override Assembly Load(AssemblyName name)
         {
             return name.Name == "Game" || name.Name == "Play" ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
