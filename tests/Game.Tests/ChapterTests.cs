@@ -223,8 +223,7 @@ namespace Game.Tests
         // Level 1 (Map_01): three stars; its card sends the result screen's next button to the level nodes.
         private static void WinFirstLevel(FreshGame game)
         {
-            game.Run("tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
-            Assert.EndsWith("connected to the goal", game.Execute("drag 2 2 Up"));
+            game.SlideFirstLevelToItsGoal();
             game.Run("wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6", "tap InGameCardController.NextLevel", "wait 4");
         }
 
@@ -267,19 +266,14 @@ namespace Game.Tests
 
         private static string Box(FreshGame game)
         {
-            object manager = GameType(game, "MessageBoxManager").GetProperty("Instance").GetValue(null);
+            object manager = game.GameType("MessageBoxManager").GetProperty("Instance").GetValue(null);
             return (string)manager.GetType().GetProperty("CurrentOpenMSG").GetValue(manager);
         }
 
         private static string Menu(FreshGame game)
         {
-            object manager = GameType(game, "ScreenManager").GetProperty("Instance").GetValue(null);
+            object manager = game.GameType("ScreenManager").GetProperty("Instance").GetValue(null);
             return (string)manager.GetType().GetMethod("GetCurrentMenuName").Invoke(manager, null);
-        }
-
-        private static Type GameType(FreshGame game, string name)
-        {
-            return game.Assemblies.First(a => a.GetName().Name == "Game").GetType(name);
         }
     }
 

@@ -299,8 +299,7 @@ namespace Game.Tests
         /// </summary>
         private static void WinFirstLevel(FreshGame game)
         {
-            game.Run("tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
-            Assert.EndsWith("connected to the goal", game.Execute("drag 2 2 Up"));
+            game.SlideFirstLevelToItsGoal();
             game.Run("wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6", "tap InGameCardController.MainMenu", "wait 4");
         }
 
@@ -340,13 +339,8 @@ namespace Game.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
-            GameType(game, "UnityEngine.EngineHost").GetField("ResourcesPath").SetValue(null, resources);
+            game.GameType("UnityEngine.EngineHost").GetField("ResourcesPath").SetValue(null, resources);
             return resources;
-        }
-
-        private static Type GameType(FreshGame game, string name)
-        {
-            return game.Assemblies.First(a => a.GetName().Name == "Game").GetType(name, true);
         }
 
         /// <summary>
@@ -355,7 +349,7 @@ namespace Game.Tests
         private static object Static(FreshGame game, string type, string path)
         {
             string first = path.Split('.')[0];
-            return Member(Step(GameType(game, type), null, first), path.Substring(first.Length));
+            return Member(Step(game.GameType(type), null, first), path.Substring(first.Length));
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace Game.Tests
         {
             var game = FreshGame.NewPlayer();
             game.Run("tap ChapterViewModel.LevelChapterList[1].SelectedCommand", "tap ChapterViewModel.IntroductionEnterLevelNodeCommand", "wait 2");
-            WinFirstLevel(game);
+            game.SlideFirstLevelToItsGoal();
             game.Run("wait 3", "tap NewCollectItemViewModel.ExitPanelCommand", "wait 6");
             // The six entries are all shown, in a random order; the hourglass is the one to pick.
             int still = Enumerable.Range(0, 6).First(i => game.Execute("show RnadomGachaboxViewModel.EntryItems[" + i + "].ItemID") == "Random_Still");
@@ -99,7 +99,7 @@ namespace Game.Tests
             Assert.Equal("Not paid", game.Execute("show ToastViewModel.GeneralText"));
 
             game.Run("tap MainMenuViewModel.LevelPanelCommand", "wait 2");
-            WinFirstLevel(game);
+            game.SlideFirstLevelToItsGoal();
             game.Run("wait 9", "tap GamePauseMenuViewModel.ExitGame", "wait 4");
             Assert.Equal("6", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.GachaboxStarNumber"));
             string before = Items(game);
@@ -311,12 +311,6 @@ namespace Game.Tests
             Assert.Equal("6", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
         }
 
-        private static void WinFirstLevel(FreshGame game)
-        {
-            game.Run("tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
-            Assert.EndsWith("connected to the goal", game.Execute("drag 2 2 Up"));
-        }
-
         private static string Items(FreshGame game)
         {
             return string.Join(",", new[] { "Diamond", "PlayerMsg.Hint", "PlayerMsg.Step" }.Select(p => game.Execute("show PlayerInfo." + p)));
@@ -324,7 +318,7 @@ namespace Game.Tests
 
         private static object Server(FreshGame game)
         {
-            return Type(game, "Gravity.DOB.LocalServerService").GetProperty("Instance").GetValue(null);
+            return game.GameType("Gravity.DOB.LocalServerService").GetProperty("Instance").GetValue(null);
         }
 
         /// <summary>
@@ -345,17 +339,13 @@ namespace Game.Tests
         /// </summary>
         private static void Pay(FreshGame game, string productID, string expireTime)
         {
-            dynamic args = Activator.CreateInstance(Type(game, "Gravity.Platform.PurchaseArgs"));
+            dynamic args = Activator.CreateInstance(game.GameType("Gravity.Platform.PurchaseArgs"));
             args.productID = productID;
             args.expireTime = expireTime;
-            dynamic store = Type(game, "Gravity.Platform.ServiceProviderManager").GetProperty("Instance").GetValue(null);
+            dynamic store = game.GameType("Gravity.Platform.ServiceProviderManager").GetProperty("Instance").GetValue(null);
             store.OnPurchaseSucceeded(args);
             game.Run("wait 1");
         }
 
-        private static Type Type(FreshGame game, string name)
-        {
-            return game.Assemblies.First(a => a.GetName().Name == "Game").GetType(name);
-        }
     }
 }

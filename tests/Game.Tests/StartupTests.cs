@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 using Xunit;
@@ -51,6 +52,23 @@ namespace Game.Tests
                 string output = Execute(line);
                 Assert.True(output == null || output == "ok", line + ": " + output);
             }
+        }
+
+        /// <summary>
+        /// A type of this copy of the game.
+        /// </summary>
+        public Type GameType(string name)
+        {
+            return Assemblies.First(a => a.GetName().Name == "Game").GetType(name, true);
+        }
+
+        /// <summary>
+        /// From level 1's page: its node, then the slide of (2,2) up that joins start and goal over its three fragments.
+        /// </summary>
+        public void SlideFirstLevelToItsGoal()
+        {
+            Run("tap LevelNodeViewModel.NodeList[0].SelectCommand", "wait 4");
+            Assert.EndsWith("connected to the goal", Execute("drag 2 2 Up"));
         }
 
         protected override Assembly Load(AssemblyName name)
