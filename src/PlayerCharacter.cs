@@ -159,7 +159,7 @@ public class PlayerCharacter : BindableObject
 	public static string GetLocalizedCurrencySymbol()
 	{
 		var language = Localization.Instance.Language;
-		// Only CN gets the yuan sign; every other language shows the dollar sign.
+		// Only CHS gets the yuan sign; every other language shows the dollar sign.
 		if (language == Language.CHS)
 		{
 			return "￥";

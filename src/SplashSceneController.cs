@@ -127,7 +127,7 @@ public class SplashSceneController : BindableMonoBehaviour
         foreach (var action in actions)
         {
             var platformFilter = action.platformFilter;
-            // Only actions with the Unknown or Test filter are kept; the others are skipped and
+            // Only actions with the None or Test filter are kept; the others are skipped and
             // take no time.
             if (platformFilter != PlatformType.None && platformFilter != PlatformType.Test) { continue; }
             // Start times are cumulative: durations 2, 3 and 1 give times 0, 2 and 5, and the last

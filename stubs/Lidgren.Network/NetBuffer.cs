@@ -17,11 +17,6 @@ namespace Lidgren.Network
             get { return data; }
         }
 
-        public int LengthBits
-        {
-            get { return bitLength; }
-        }
-
         public int LengthBytes
         {
             get { return (bitLength + 7) >> 3; }

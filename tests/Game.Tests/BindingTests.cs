@@ -19,7 +19,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TwoWayBindingFollowsTheRegisteredSourceAlongItsPathAndWritesBack()
+        public void BindingFollowsTheRegisteredSourceAlongItsPath()
         {
             var manager = new GameObject("BindingManager").AddComponent<BindingManager>();
             var viewModel = new Model { Child = new Model { Name = "a" } };
@@ -27,15 +27,13 @@ namespace Game.Tests
             var context = new GameObject("Panel").AddComponent<DataContext>();
             context.sourceName = "TestViewModel";
             var target = new Model();
-            context.AddBinding(new Binding("Child.Name", target, "Name", Binding.BindingMode.TwoWay));
+            context.AddBinding(new Binding("Child.Name", target, "Name"));
             Assert.Equal("a", target.Name);
 
             viewModel.Child.Name = "b";
             Assert.Equal("b", target.Name);
             viewModel.Child = new Model { Name = "c" };
             Assert.Equal("c", target.Name);
-            target.Name = "d";
-            Assert.Equal("d", viewModel.Child.Name);
         }
 
         [Fact]

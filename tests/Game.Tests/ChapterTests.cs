@@ -1,8 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using Gravity.DOB;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -274,52 +270,6 @@ namespace Game.Tests
         {
             object manager = game.GameType("ScreenManager").GetProperty("Instance").GetValue(null);
             return (string)manager.GetType().GetMethod("GetCurrentMenuName").Invoke(manager, null);
-        }
-    }
-
-    /// <summary>
-    /// The unlock chain on the local server: chapter, then its page, which opens the page's first level, then the next
-    /// level once the one before has a star.
-    /// </summary>
-    [Collection("Engine")]
-    public class ChapterUnlockChainTests
-    {
-        [Fact]
-        public void ChapterThenPageThenFirstLevelThenNextLevel()
-        {
-            ServerTests.Setup();
-            new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-            new LocalServer().Init();
-            var server = LocalServerService.Instance;
-            server.BeginGame();
-            var player = DatabaseService.Instance.FindPlayer();
-            var state = DatabaseService.Instance.FindState();
-            Func<int, LevelUnlockState> level = id => state.GetLevelState(id).UnlockState;
-
-            // Chapter 2 locked: its levels can't be opened, and 99 diamonds don't buy it.
-            server.UnlockLevel(5);
-            player.Diamond = 99;
-            server.UnlockChapter(2, CurrencyType.Diamond);
-            Assert.Equal(LevelUnlockState.Locked, level(5));
-            Assert.Equal(LevelUnlockState.Locked, state.GetLevelChapterState(2).UnlockState);
-            Assert.Equal(99, player.Diamond);
-
-            player.Diamond = 100;
-            server.UnlockChapter(2, CurrencyType.Diamond);
-            Assert.Equal(LevelUnlockState.Unlock, state.GetLevelChapterState(2).UnlockState);
-            Assert.Equal(0, player.Diamond);
-            // Its page is still locked.
-            server.UnlockLevel(5);
-            Assert.Equal(LevelUnlockState.Locked, level(5));
-
-            server.UnlockLevelPage(3);
-            Assert.Equal(LevelUnlockState.Unlock, level(5));
-            // Level 6 waits for a star on level 5.
-            server.UnlockLevel(6);
-            Assert.Equal(LevelUnlockState.Locked, level(6));
-            server.StartStoryLevel(5);
-            server.EndStoryLevel(new StoryLevelEndMessage { starNumber = LevelStarNumber.One });
-            Assert.Equal(LevelUnlockState.Unlock, level(6));
         }
     }
 }

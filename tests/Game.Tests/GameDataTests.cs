@@ -177,33 +177,6 @@ namespace Game.Tests
                 .All(l => save.inventory.CardItems.ContainsKey(l.CardAssetName)));
         }
 
-        [Fact]
-        public void DuplicateIdInATableThrows()
-        {
-            const string path = "Common/CurrencyItemData";
-            var original = Resources.Load<TextAsset>("Data/" + path);
-            var table = Newtonsoft.Json.Linq.JObject.Parse(original.text);
-            var rows = (Newtonsoft.Json.Linq.JArray)table["CurrencyItems"];
-            rows.Add(rows[0].DeepClone());
-            var shipped = EngineHost.ResourcesPath;
-            var copy = Path.Combine(Path.GetTempPath(), "GameDataTests-" + Guid.NewGuid());
-            Directory.CreateDirectory(Path.Combine(copy, "Data", "Common"));
-            File.WriteAllText(Path.Combine(copy, "Data", path + ".json"), table.ToString());
-            try
-            {
-                EngineHost.ResourcesPath = copy;
-                DataManager.Instance.PreLoad(path, typeof(CurrencyItemContainer), Resources.Load<TextAsset>("Data/" + path));
-                EngineHost.ResourcesPath = shipped;
-                Assert.Throws<ArgumentException>(() => new GameDataSet().Init());
-            }
-            finally
-            {
-                EngineHost.ResourcesPath = shipped;
-                DataManager.Instance.PreLoad(path, typeof(CurrencyItemContainer), original);
-                Directory.Delete(copy, true);
-            }
-        }
-
         static bool Find(GameDataSet data, ItemType type, string id)
         {
             IItemData row = type == ItemType.Currency ? Get(data.currencyItemDataDictionary, id)

@@ -89,7 +89,7 @@ namespace Game.Tests
             // The baseline caught up: a delta with no change carries three empty counts.
             var buffer = new NetBuffer();
             buffer.WriteMessageDictionaryDelta(live, baseline);
-            Assert.Equal(3 * 32, buffer.LengthBits);
+            Assert.Equal(3 * 4, buffer.LengthBytes);
         }
 
         [Fact]

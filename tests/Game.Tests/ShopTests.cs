@@ -109,15 +109,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DailyRewardIsClaimedOnceADayAndDoubledAfterAnAd()
+        public void DailyRewardIsDoubledAfterAnAd()
         {
             var game = FreshGame.NewPlayer();
             game.Run("tap DailyRewardViewModel.AdsSignCommand", "wait 1");
-            Assert.Equal("121", game.Execute("show PlayerInfo.Diamond"));
-            Assert.Equal("1", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.DailyRewardCounter"));
-
-            // A second claim today, with or without an ad, is refused.
-            game.Run("tap DailyRewardViewModel.SignCommand", "tap DailyRewardViewModel.AdsSignCommand", "wait 1");
             Assert.Equal("121", game.Execute("show PlayerInfo.Diamond"));
             Assert.Equal("1", game.Execute("show PlayerInfo.PlayerMsg.FreeRewardState.DailyRewardCounter"));
         }

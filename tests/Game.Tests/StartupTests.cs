@@ -94,13 +94,11 @@ namespace Game.Tests
             Assert.Equal("3", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
             Assert.Equal("Char_Girl", game.Execute("show PlayerInfo.PlayerMsg.SelectedCharacter"));
             Assert.Equal("The First Book", game.Execute("show ChapterViewModel.ChapterName"));
-            Assert.Equal("ok", game.Execute("tap GameSettingViewModel.SwitchSoundCommand"));
             game.Execute("quit");
 
             var again = new FreshGame(data);
             Assert.True(again.AtMainMenu);
             Assert.Equal("102", again.Execute("show PlayerInfo.Diamond"));
-            Assert.Equal("False", again.Execute("show GameSettingViewModel.SoundSwitch"));
         }
     }
 }

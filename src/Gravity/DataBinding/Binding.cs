@@ -4,9 +4,9 @@ using System.Reflection;
 namespace Gravity.DataBinding
 {
     /// <summary>
-    /// Ties a property path on a source to a property of a target. OneWay and TwoWay push the source
+    /// Ties a property path on a source to a property of a target. OneWay pushes the source
     /// value to the target on Bind and whenever an object along the path raises PropertyChanged for
-    /// its part of the path; TwoWay also writes back when a target that notifies changes.
+    /// its part of the path.
     /// OneWayToSource writes the target value to the source once, on Bind. UpdateSource and
     /// UpdateTarget push by hand in any mode.
     /// </summary>
@@ -15,7 +15,6 @@ namespace Gravity.DataBinding
         public enum BindingMode
         {
             OneWay,
-            TwoWay,
             OneWayToSource,
         }
 
@@ -76,10 +75,6 @@ namespace Gravity.DataBinding
             }
 
             Observe(0, source);
-            if (mode == BindingMode.TwoWay && target is INotifyPropertyChanged)
-            {
-                ((INotifyPropertyChanged)target).PropertyChanged += OnTargetPropertyChanged;
-            }
             UpdateTarget();
         }
 
@@ -90,10 +85,6 @@ namespace Gravity.DataBinding
                 return;
             }
             Observe(0, null);
-            if (mode == BindingMode.TwoWay && target is INotifyPropertyChanged)
-            {
-                ((INotifyPropertyChanged)target).PropertyChanged -= OnTargetPropertyChanged;
-            }
             source = null;
         }
 
@@ -180,14 +171,6 @@ namespace Gravity.DataBinding
                     UpdateTarget();
                     return;
                 }
-            }
-        }
-
-        private void OnTargetPropertyChanged(object sender, string propertyName)
-        {
-            if (propertyName == targetPropertyName)
-            {
-                UpdateSource();
             }
         }
     }
