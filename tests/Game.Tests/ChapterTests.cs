@@ -56,6 +56,17 @@ namespace Game.Tests
             Assert.Equal("BookItroductionPanel", Box(game));
         }
 
+        // Short of the price, the quick top-up is told what is missing, as for every other purchase.
+        [Fact]
+        public void ChapterShortOfDiamondsAsksTheQuickTopUpForTheShortfall()
+        {
+            var game = NewGame();
+            game.Run("tap MainMenuViewModel.ShopCommand", "tap ShopViewModel.HintItemList[0].BuyCommand", "tap ShopViewModel.BackCommand");
+            TurnTo(game, 2);
+            game.Run("tap " + SecondChapter + ".SelectedCommand", "tap ChapterViewModel.FragmentUnlockCommand");
+            Assert.Equal("You need " + (100 - Diamonds(game)) + " diamonds and have " + Diamonds(game) + ".", game.Execute("show QuickPaymentViewModel.Description"));
+        }
+
         // Page 2 is bought for its 20 diamonds, which opens its first level only; the page list turns back to page 1.
         // Page 1's reward is paid once, when both its levels have three stars: before, and a second time, the reward
         // is only previewed.

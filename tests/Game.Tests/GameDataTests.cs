@@ -25,7 +25,7 @@ namespace Game.Tests
 
             var keys = DataManager.Instance.Load<TranslationKeyContainer>("Client/Languages_Key").Keys
                 .ToDictionary(k => k.key, k => k.id);
-            foreach (var language in new[] { "ENU", "CHS" })
+            foreach (var language in Enum.GetNames(typeof(Language)))
             {
                 var ids = DataManager.Instance.Load<TranslationValueContainer>("Client/Languages_" + language).Values
                     .Select(v => v.id).ToList();

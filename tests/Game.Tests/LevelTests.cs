@@ -90,6 +90,17 @@ namespace Game.Tests
             Assert.Equal("null", game.Execute("show InGameCardController.FailReason"));
         }
 
+        // The result screen's ad pays the level's reward again, once: the slot is reset at the next level start.
+        [Fact]
+        public void DoubleRewardAdPaysOncePerLevel()
+        {
+            var game = FreshGame.NewPlayer();
+            WinFirstLevel(game);
+            game.Run("tap InGameCardController.Ads", "wait 2");
+            Assert.NotEqual("121", game.Execute("show InGameShopViewModel.GoldCount"));
+            Assert.Equal("cannot", game.Execute("tap InGameCardController.Ads"));
+        }
+
         private static void WinFirstLevel(FreshGame game)
         {
             Enter(game);

@@ -93,6 +93,9 @@ namespace Game.Tests
             Assert.Equal("Stage_01(Clone)", Member(director, "stage.animator.name"));
             Assert.Equal("Actor_01(Clone)", Member(director, "controllerPoint.GetChild(0).name"));
             Assert.Equal(true, Static(game, "InstanceManager", "Instance.eventSystem.activeSelf"));
+            game.Run("tap CardStoryViewModel.CurrentStoryList[0].InsetCommand");
+            Assert.Equal("StoryPlotMessagebox", Member(Static(game, "MessageBoxManager", "Instance"), "CurrentOpenMSG"));
+            game.Run("tap StoryPlotMessagebox.YesCommand");
 
             object server = Member(Static(game, "Gravity.DOB.ClientService", "Instance"), "ServerService");
             string before = game.Execute("show PlayerInfo.Diamond");
@@ -151,7 +154,7 @@ namespace Game.Tests
             Assert.Equal("null", game.Execute("show PetViewModel.PetItems[1].Name"));
         }
 
-        // The Facebook sign-in reward is paid once per player: signing in again in a later run pays nothing.
+        // The Facebook sign-in reward is paid once per player; the next run finds the user still signed in.
         [Fact]
         public void RestoreFindsNothingAndTheFacebookSignInRewardIsPaidOnce()
         {
@@ -169,9 +172,9 @@ namespace Game.Tests
 
             var again = new FreshGame(data);
             Assert.Equal("152", again.Execute("show PlayerInfo.Diamond"));
-            again.Run("tap MainMenuViewModel.GameSettingCommand", "tap GameSettingViewModel.FacebookLoginCommand");
+            again.Run("tap MainMenuViewModel.GameSettingCommand");
             Assert.Equal("Local User", again.Execute("show GameSettingViewModel.FacebookName"));
-            Assert.Equal("152", again.Execute("show PlayerInfo.Diamond"));
+            Assert.Equal("cannot", again.Execute("tap GameSettingViewModel.FacebookLoginCommand"));
         }
 
         [Fact]

@@ -154,6 +154,18 @@ namespace Game.Tests
             Assert.Contains(Enumerable.Range(0, 3), i => game.Execute(list + "[" + i + "].ItemID") == "5" && game.Execute(list + "[" + i + "].IsGetAward") == "True");
         }
 
+        // The box claims one activity mission: once it is claimed, no more activity points leave anything to claim.
+        [Fact]
+        public void ClaimedActivityMissionLeavesNoRedPoint()
+        {
+            var game = FreshGame.NewPlayer();
+            object server = Server(game);
+            server.GetType().GetMethod("AddActivityValue", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { 60 });
+            game.Run("tap DailyMissionsViewModel.ClaimFinishCommand", "wait 1");
+            Assert.Equal("True", game.Execute("show DailyMissionActivityMission.IsClaimed"));
+            Assert.Equal("False", game.Execute("show DailyMissionsViewModel.EnableRedPoint"));
+        }
+
         // The clock is not moved here: the claim time the server keeps is moved 4 hours back instead.
         [Fact]
         public void FreeRewardIsClaimedOnlyAfterItsCountdown()
@@ -220,6 +232,12 @@ namespace Game.Tests
             Assert.Equal("1", game.Execute("show ViewAdFreeDiamond.ViewAdCount"));
             Assert.Equal("00:29:59", game.Execute("show ViewAdFreeDiamond.CountDownFormat"));
             Assert.Equal("cannot", game.Execute("tap ViewAdFreeDiamond.ClaimCommand"));
+
+            // The countdown ends: the start time the server keeps is moved 40 minutes back, and the menu polls it.
+            dynamic slot = ((dynamic)Field(Server(game), "state", "AdItemStates"))["FreeDiamond"];
+            slot.StartTime = slot.StartTime.AddMinutes(-40);
+            game.Run("wait 2");
+            Assert.Equal("True", game.Execute("show ViewAdFreeDiamond.CanViewAd"));
         }
 
         // Rules.

@@ -2,7 +2,6 @@ namespace Gravity.DOB
 {
     public enum AdsItemSate
     {
-        Normal,
         CountDown,
         CountDownComplete,
         Finish,

@@ -215,7 +215,7 @@ namespace Gravity.DOB
 
             foreach (var item in state.AdItemStates.Values)
             {
-                if (item.ItemState != AdsItemSate.Normal)
+                if (item.ItemState != AdsItemSate.CountDown)
                 {
                     continue;
                 }
@@ -240,7 +240,7 @@ namespace Gravity.DOB
             AdvertisementItem itemData = null;
             foreach (var item in state.AdItemStates.Values)
             {
-                if (item.ItemState != AdsItemSate.Normal)
+                if (item.ItemState != AdsItemSate.CountDown)
                 {
                     continue;
                 }
@@ -1797,7 +1797,7 @@ namespace Gravity.DOB
             }
             if (!CanAfford(currencyType, chapterData.FragmentPrice))
             {
-                clientService.RaiseNotifyPaymentErrorEvent(currencyType, chapterData.FragmentPrice);
+                this.NotifyPaymenError(currencyType, chapterData.FragmentPrice);
                 return;
             }
             this.LocalUnlockChapter(chapterID, currencyType);

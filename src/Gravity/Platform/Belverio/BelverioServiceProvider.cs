@@ -32,7 +32,7 @@ namespace Gravity.Platform.Belverio
         private LoginInfo userInfo = new LoginInfo();
 
         /// <summary>
-        /// The last signed-in user; empty before the first sign-in.
+        /// The signed-in user, kept by the plugin across starts; empty before the first sign-in.
         /// </summary>
         public LoginInfo UserInfo
         {
@@ -69,6 +69,12 @@ namespace Gravity.Platform.Belverio
             messageHandlers.Add("OnFacebookLogin", OnFacebookLogin);
             messageHandlers.Add("OnFacebookInvite", OnFacebookInvite);
             messageHandlers.Add("OnFacebookShare", OnFacebookShare);
+
+            string user = javaObject.Call<string>("GetLoginUser");
+            if (!string.IsNullOrEmpty(user))
+            {
+                userInfo = JsonExtension.FromJson<LoginInfo>(user);
+            }
         }
 
         public void FacebookLogin()

@@ -1,8 +1,10 @@
 // Stands in for the Java SDK class com.welsato.dob.belverio.BelverioServiceProvider (Facebook and support pages):
-// Facebook sign-in succeeds at once for a local user, an invite or a share is reported done, the pages open nothing.
-// Answers go to BelverioServiceProvider.NotifyCallback.
+// Facebook sign-in succeeds at once for a local user, who stays signed in across starts (kept in the data folder), an
+// invite or a share is reported done, the pages open nothing. Answers go to BelverioServiceProvider.NotifyCallback.
+using System.IO;
 using com.unity3d.player;
 using Newtonsoft.Json;
+using UnityEngine;
 
 namespace com.welsato.dob.belverio
 {
@@ -17,7 +19,15 @@ namespace com.welsato.dob.belverio
 
         public void FacebookLogin()
         {
-            Notify("OnFacebookLogin", JsonConvert.SerializeObject(new { name = "Local User", avaterUrl = "local-user-avatar.png" }));
+            string user = JsonConvert.SerializeObject(new { name = "Local User", avaterUrl = "local-user-avatar.png" });
+            File.WriteAllText(UserPath(), user);
+            Notify("OnFacebookLogin", user);
+        }
+
+        // The signed-in user as FacebookLogin answered it, or null before the first sign-in.
+        public string GetLoginUser()
+        {
+            return File.Exists(UserPath()) ? File.ReadAllText(UserPath()) : null;
         }
 
         public void FacebookInvite(string imageUrl)
@@ -40,6 +50,11 @@ namespace com.welsato.dob.belverio
 
         public void OpenFacebookPage()
         {
+        }
+
+        private static string UserPath()
+        {
+            return Path.Combine(Application.persistentDataPath, "SignedInUser.json");
         }
 
         private static void Notify(string method, string args)
