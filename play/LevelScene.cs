@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Gravity.DataBinding;
 using Gravity.DOB;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -260,7 +261,15 @@ namespace Play
             instances.useStepViewModel = steps;
             instances.challengeCount = challenge;
             Build.Add<TriggerContacts>(Build.Child(root, "Physics"));
-            Build.Wake(StartScene.MessageBoxes(Boxes), root);
+            GameObject boxes = StartScene.MessageBoxes(Boxes);
+            // The buy box's labels (its first panel): reading CostDesc picks the item that its BuyCommand buys.
+            GameObject buyView = Build.Child(boxes.transform.GetChild(0).gameObject, "InGameShopView");
+            Build.Add<DataContext>(buyView, d => d.sourceName = "InGameShopViewModel");
+            foreach (string path in new[] { "TitleName", "CostDesc", "ItemCount" })
+            {
+                Build.Add<CultureTextBinder>(Build.Child(buyView, path), c => c.textSourcePath = path);
+            }
+            Build.Wake(boxes, root);
         }
 
         /// <summary>
@@ -312,7 +321,7 @@ namespace Play
 
         private static InGameShopViewModel.ShopItemConfig ShopConfig(PowerUpType type, int shopItemID, string key)
         {
-            return new InGameShopViewModel.ShopItemConfig { itemType = type, shopItemID = shopItemID, shopCNYItemID = 1, titleKey = key, descKey = key + ".Desc" };
+            return new InGameShopViewModel.ShopItemConfig { itemType = type, shopItemID = shopItemID, shopCNYItemID = 1, descKey = key + ".Desc" };
         }
 
         private static T Part<T>(GameObject parent, string name) where T : Component
@@ -324,7 +333,7 @@ namespace Play
         /// Points each unset engine-object reference of a behaviour, or of its [Serializable] parts, at a blank child
         /// holding that component, as a prefab holds its child objects.
         /// </summary>
-        private static void Fill(object target, GameObject owner)
+        internal static void Fill(object target, GameObject owner)
         {
             foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {

@@ -62,6 +62,10 @@ namespace Play
                 {
                     GameObject panel = Build.Child(screens, name);
                     Build.Add<Animator>(panel);
+                    if (name == "ShopPanel")
+                    {
+                        AdShop(panel);
+                    }
                     panel.SetActive(false);
                     s.panels.Add(panel);
                 }
@@ -139,6 +143,7 @@ namespace Play
             Scroll(levelNodeScroll.gameObject);
             StoryItemScrollController storyScroll = View<StoryItemScrollController>(menu);
             storyScroll.scrollRect = Scroll(storyScroll.gameObject);
+            StoryCards(storyScroll.scrollRect);
             HorizontalItemScrollController avaterScroll = View<HorizontalItemScrollController>(menu);
             avaterScroll.scrollRect = Scroll(avaterScroll.gameObject);
             avaterScroll.scrollSnap = Build.Add<HorizontalScrollSnap>(avaterScroll.gameObject);
@@ -254,6 +259,29 @@ namespace Play
             });
         }
 
+        /// <summary>
+        /// The shop's ad tab: a view per AdHintItemList item, whose ad icon binds EnableAdIcon, the getter that
+        /// lets the item's BuyCommand run.
+        /// </summary>
+        static void AdShop(GameObject shop)
+        {
+            GameObject list = Build.Child(shop, "AdShop");
+            Build.Add<DataContext>(list, d => d.sourceName = "ShopViewModel");
+            GameObject item = EngineHost.CreatePrefab("AdShopItem");
+            Build.Add<DataContext>(item);
+            Build.Add<BoolValueBinder>(item, b =>
+            {
+                b.sourcePath = "EnableAdIcon";
+                b.trueTargets = new[] { Build.Child(item, "AdIcon") };
+            });
+            Build.Add<ContainerControlBinder>(list, c =>
+            {
+                c.sourcePath = "AdHintItemList";
+                c.itemPrefab = item;
+                c.container = list.transform;
+            });
+        }
+
         static ScrollRect Scroll(GameObject go)
         {
             RectTransform viewport = Build.Add<RectTransform>(go);
@@ -278,6 +306,35 @@ namespace Play
             {
                 Build.Add<AnimatorStates>(go).On("Enter", "Enter", 1, "Idle");
                 Build.Add<ActorController>(go, a => a.animator = go.GetComponent<Animator>());
+            });
+        }
+
+        /// <summary>
+        /// The story cards in the story scroll, one per CurrentStoryList item. A card's FadeEffectBinder binds its
+        /// fade event, play flag, side and card slot; a tap on its button reveals the card and calls the card's actor in.
+        /// </summary>
+        static void StoryCards(ScrollRect scroll)
+        {
+            Build.Add<DataContext>(scroll.gameObject, d => d.sourceName = "CardStoryViewModel");
+            GameObject card = EngineHost.CreatePrefab("StoryCard");
+            Build.Add<RectTransform>(card);
+            Build.Add<DataContext>(card);
+            Build.Add<FadeEffectBinder>(card, f =>
+            {
+                f.triggerPath = "BeginFadeEvent";
+                f.emptyParth = "IsEmpty";
+                f.isPlayPath = "IsPlay";
+                f.leftComposePath = "IsLeftCompose";
+                f.SlotPath = "SlotItem";
+                // One card face for either side.
+                f.rightItem = f.leftItem;
+                LevelScene.Fill(f, card);
+            });
+            Build.Add<ContainerControlBinder>(scroll.gameObject, c =>
+            {
+                c.sourcePath = "CurrentStoryList";
+                c.itemPrefab = card;
+                c.container = scroll.content;
             });
         }
 

@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using Gravity.DataBinding;
 using Gravity.DOB;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Play
 {
@@ -123,6 +124,11 @@ namespace Play
                         GameObject network = GameObject.Find("Network");
                         if (!network.GetComponent<NetworkDebug>())
                         {
+                            // The log text its Clear Log button clears.
+                            GameObject log = Build.Child(network, "TextLogger");
+                            log.SetActive(false);
+                            Build.Add<TextLogger>(log, t => t.target = Build.Add<Text>(log));
+                            Build.Wake(log);
                             NetworkDebug window = network.AddComponent<NetworkDebug>();
                             window.serverHost = "127.0.0.1";
                             window.serverPort = 14222;
@@ -130,9 +136,9 @@ namespace Play
                         Settle();
                         return "ok";
                     case "gui":
-                        EngineHost.QueueGuiClick(argument);
+                        string taken = EngineHost.ClickGui(argument) ? "ok" : "cannot";
                         Settle();
-                        return null;
+                        return taken;
                     case "wait":
                         float seconds;
                         if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
@@ -206,7 +212,8 @@ namespace Play
 
         static string Tap(string path)
         {
-            var command = Resolve(path) as ICommand;
+            object target = Resolve(path);
+            var command = target as ICommand ?? ViewButton(target);
             if (command == null)
             {
                 return "not a command: " + path;
@@ -218,6 +225,22 @@ namespace Play
             command.Execute();
             Settle();
             return "ok";
+        }
+
+        /// <summary>
+        /// A list item that is no command, tapped: the button its view shows (a story card's), as a command.
+        /// </summary>
+        static ICommand ViewButton(object item)
+        {
+            foreach (DataContext view in UnityEngine.Object.FindObjectsOfType<DataContext>())
+            {
+                Button button = item != null && view.Source == item ? view.GetComponentInChildren<Button>() : null;
+                if (button)
+                {
+                    return new RelayCommand(button.onClick.Invoke, () => button.interactable);
+                }
+            }
+            return null;
         }
 
         /// <summary>
@@ -233,10 +256,10 @@ namespace Play
             }
             object target = Resolve(argument.Substring(0, dot));
             string name = argument.Substring(dot + 1, space - dot - 1);
-            PropertyInfo property = target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (property == null)
+            PropertyInfo property = target.GetType().GetProperty(name);
+            if (property == null || property.GetSetMethod() == null)
             {
-                throw new CommandException("no property " + name + " in " + target.GetType().Name);
+                throw new CommandException("no property " + name + " with a public setter in " + target.GetType().Name);
             }
             property.SetValue(target, Convert.ChangeType(argument.Substring(space + 1), property.PropertyType, CultureInfo.InvariantCulture));
             Settle();
@@ -271,7 +294,7 @@ namespace Play
                 }
                 else
                 {
-                    PropertyInfo property = value.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    PropertyInfo property = value.GetType().GetProperty(name);
                     if (property == null)
                     {
                         throw new CommandException("no property " + name + " in " + value.GetType().Name);

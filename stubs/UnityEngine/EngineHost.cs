@@ -68,9 +68,12 @@ namespace UnityEngine
             return new GameObject(name) { isPrefab = true };
         }
 
-        public static void QueueGuiClick(string label)
+        // A click on the IMGUI button with that label in the next frame; false when no button took it, and it is dropped.
+        public static bool ClickGui(string label)
         {
             guiClicks.Add(label);
+            RunFrame();
+            return !guiClicks.Remove(label);
         }
 
         public static void QueueKeyUp(KeyCode key)
