@@ -151,7 +151,7 @@ namespace Play
                         EngineHost.Quit();
                         return "bye";
                     default:
-                        return "commands: tap PATH, show PATH, set PATH VALUE, key KEY, network-debug, drag ROW COL DIR, click ROW COL, gui LABEL, wait SECONDS, quit";
+                        return "commands: tap PATH, show PATH, set SOURCE.PROPERTY VALUE, key KEY, network-debug, drag ROW COL DIR, click ROW COL, gui LABEL, wait SECONDS, quit";
                 }
             }
             catch (CommandException e)
@@ -244,15 +244,16 @@ namespace Play
         }
 
         /// <summary>
-        /// Sets the property at a binding path, as a control bound to it would (a scroll's page, a switch).
+        /// Sets a property of a bound source through its public setter, as a control bound to it would (a scroll's
+        /// page); the data the source holds is not written.
         /// </summary>
         static string Set(string argument)
         {
             int space = argument.LastIndexOf(' ');
             int dot = argument.LastIndexOf('.', space < 0 ? 0 : space);
-            if (space < 0 || dot < 0)
+            if (space < 0 || dot < 0 || argument.IndexOfAny(new[] { '.', '[' }) < dot)
             {
-                throw new CommandException("usage: set PATH VALUE");
+                throw new CommandException("usage: set SOURCE.PROPERTY VALUE");
             }
             object target = Resolve(argument.Substring(0, dot));
             string name = argument.Substring(dot + 1, space - dot - 1);
