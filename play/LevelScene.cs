@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Gravity.DataBinding;
 using Gravity.DOB;
 using UnityEngine;
@@ -49,20 +48,20 @@ namespace Play
             character.blockWidth = MapManager.BlockWidth;
             character.model = Build.Child(player, "model");
             character.characterModel = Build.Child(character.model, "characterModel").transform;
-            Fill(character, player);
+            Build.Fill(character, player);
             player.AddComponent<Collider>();
             player.AddComponent<Rigidbody>();
             var customization = player.AddComponent<CustomizationController>();
             customization.owner = character;
             customization.modelParent = character.characterModel;
-            Fill(customization, player);
+            Build.Fill(customization, player);
 
             bg = EngineHost.CreatePrefab("Bg");
             bg.AddComponent<BlockSelector>();
             collect = EngineHost.CreatePrefab("Collect");
-            Fill(collect.AddComponent<CollectItem>(), collect);
+            Build.Fill(collect.AddComponent<CollectItem>(), collect);
             pitfall = EngineHost.CreatePrefab("Pitfall");
-            Fill(pitfall.AddComponent<PitfallItem>(), pitfall);
+            Build.Fill(pitfall.AddComponent<PitfallItem>(), pitfall);
             hint = EngineHost.CreatePrefab("Hint");
             hint.AddComponent<HintItem>().arms = Sides.Select(side => Part<SpriteRenderer>(hint, side.ToString())).ToArray();
             fly = EngineHost.CreatePrefab("CollectFly");
@@ -174,7 +173,7 @@ namespace Play
                     direction = d, view = Build.Child(prefab, d + "View"), cardView = Build.Child(prefab, d + "CardView"), startPoint = Anchor(prefab, d)
                 }).ToArray();
             }
-            Fill(block, prefab);
+            Build.Fill(block, prefab);
             terrains.Add(new MapManager.TerrianPrefabConfig { type = (MapTerrainType)Enum.Parse(typeof(MapTerrainType), name), prefab = prefab });
         }
 
@@ -225,7 +224,7 @@ namespace Play
             map.pitfallPrefab = pitfall;
             map.sceneCamera = sceneCamera;
             map.rippleEffect = Build.Add<RippleEffect>(sceneCamera.gameObject);
-            Fill(map, mapObject);
+            Build.Fill(map, mapObject);
 
             GameObject flyObject = Build.Child(root, "StarFlyController");
             var stars = Build.Add<StarFlyController>(flyObject);
@@ -234,13 +233,13 @@ namespace Play
             stars.starTarget = new[] { new StarFlyController.StarConfig(), new StarFlyController.StarConfig(), new StarFlyController.StarConfig() };
             for (int i = 0; i < stars.starTarget.Length; i++)
             {
-                Fill(stars.starTarget[i], Build.Child(flyObject, "Star" + (i + 1)));
+                Build.Fill(stars.starTarget[i], Build.Child(flyObject, "Star" + (i + 1)));
             }
             stars.helpFlickerAnimator = Part<Animator>(flyObject, "HelpButton");
             stars.accFlickerAnimator = Part<Animator>(flyObject, "AccelerateButton");
             Build.Add<Image>(stars.helpFlickerAnimator.gameObject);
             Build.Add<Image>(stars.accFlickerAnimator.gameObject);
-            Fill(stars, flyObject);
+            Build.Fill(stars, flyObject);
 
             BuildResultScreen(root, uiCamera);
 
@@ -301,7 +300,7 @@ namespace Play
             card.dailyStars = Enumerable.Range(1, 3).Select(i => Build.Child(screen, "DailyStar" + i)).ToArray();
             card.cardRewards = Enumerable.Range(1, 3).Select(i => Reward(screen, "CardReward" + i)).ToArray();
             card.normalRewards = Enumerable.Range(1, 3).Select(i => Reward(screen, "Reward" + i)).ToArray();
-            Fill(card, screen);
+            Build.Fill(card, screen);
         }
 
         private static GameObject Menu(GameObject parent, string name)
@@ -327,29 +326,6 @@ namespace Play
         private static T Part<T>(GameObject parent, string name) where T : Component
         {
             return Build.Child(parent, name).AddComponent<T>();
-        }
-
-        /// <summary>
-        /// Points each unset engine-object reference of a behaviour, or of its [Serializable] parts, at a blank child
-        /// holding that component, as a prefab holds its child objects.
-        /// </summary>
-        internal static void Fill(object target, GameObject owner)
-        {
-            foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-            {
-                Type type = field.FieldType;
-                object value = field.GetValue(target);
-                bool engineObject = type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && type.Namespace != null && type.Namespace.StartsWith("UnityEngine"));
-                if (engineObject && (value as UnityEngine.Object) == null)
-                {
-                    GameObject child = Build.Child(owner, field.Name);
-                    field.SetValue(target, type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.AddComponent(type));
-                }
-                else if (value != null && !type.IsArray && type.IsDefined(typeof(SerializableAttribute), false) && type.Namespace == null)
-                {
-                    Fill(value, owner);
-                }
-            }
         }
 
         /// <summary>

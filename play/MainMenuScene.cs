@@ -328,7 +328,7 @@ namespace Play
                 f.SlotPath = "SlotItem";
                 // One card face for either side.
                 f.rightItem = f.leftItem;
-                LevelScene.Fill(f, card);
+                Build.Fill(f, card);
             });
             Build.Add<ContainerControlBinder>(scroll.gameObject, c =>
             {
