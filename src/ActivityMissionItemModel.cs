@@ -96,6 +96,13 @@ public class ActivityMissionItemModel : BindableObject
     {
         nestMissionMessage = msg;
         nestMissionMessage.PropertyChanged += nestMissionMessage_PropertyChanged;
+        if (IsCompleted)
+        {
+            GameStateManager.Instance.HaveItem++;
+        }
+        NotifyPropertyChanged("IsClaimed");
+        NotifyPropertyChanged("IsCompleted");
+        NotifyPropertyChanged("FormatDescription");
     }
 
     public void OnLocalize()
