@@ -60,8 +60,9 @@ public class AdvertisementManager
     {
         if(this.callback != null)
         {
-            this.callback(result);
+            var pending = this.callback;
             this.callback = null;
+            pending(result);
         }
 
         this.ChooseNextProvider();
