@@ -82,6 +82,10 @@ public class AsyncImageDownload : MonoBehaviour
         }
         WWW www = new WWW(url);
         yield return www;
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            yield break;
+        }
         Texture2D texture = www.texture;
         var pngData = texture.EncodeToPNG();
         File.WriteAllBytes(ImageCachePath + url.GetHashCode(), pngData);

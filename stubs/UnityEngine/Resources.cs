@@ -169,5 +169,10 @@ namespace UnityEngine
         {
             get { return new Texture2D(); }
         }
+
+        public string error
+        {
+            get { return null; }
+        }
     }
 }
