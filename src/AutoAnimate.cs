@@ -68,6 +68,7 @@ public class AutoAnimate : MonoBehaviour
         this.triggerNames = triggerNames;
         rate = repeatRate;
         duration=0;
+        triggerIndex = 0;
         cancelRepeat = false;
     }
 
