@@ -161,11 +161,21 @@ public class BookController : MonoBehaviour
 
     public void Next()
     {
+        if (this.currentState == State.Turning)
+        {
+            return;
+        }
+
         this.StartCoroutine(this.TurningNextAsync());
     }
 
     public void Previous()
     {
+        if (this.currentState == State.Turning)
+        {
+            return;
+        }
+
         this.StartCoroutine(this.TurningPreviousAsync());
     }
     private IEnumerator TurningNextAsync()
