@@ -144,6 +144,7 @@ public class CardStoryViewModel : BindableMonoBehaviour
         }
         DirectorController.Instance.TheEnd();
         currentStoryList.Clear();
+        pendingStoryList.Clear();
     }
 
     void OnCloseEndlessStoryMenu()
@@ -165,6 +166,7 @@ public class CardStoryViewModel : BindableMonoBehaviour
             EndlessCardGotController.Instance.UpdateFxState(isStoryPending);
         }
         currentStoryList.Clear();
+        pendingStoryList.Clear();
     }
 
     void BuildStageFinish()
