@@ -292,6 +292,7 @@ public class ChapterViewModel : BindableMonoBehaviour
 	{
 		if(result != LevelResult.Success)
 		{
+			InstanceManager.Instance.eventSystem.SetActive(true);
 			return;
 		}
 
@@ -600,6 +601,7 @@ public class ChapterViewModel : BindableMonoBehaviour
 
 		if (markNewChapterUnlocked)
 		{
+			markNewChapterUnlocked = false;
             InstanceManager.Instance.eventSystem.SetActive(false);
             selectedItem.UnlockEvent.Invoke(true);
 		}
