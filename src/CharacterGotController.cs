@@ -295,6 +295,7 @@ public class CharacterGotController : MonoBehaviour
             if(timer.IsEnd)
             {
                 hsm.ChangeState("IdleState", true);
+                return;
             }
                         
             float rate = timer.NormalizedTime;
