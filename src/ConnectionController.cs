@@ -170,6 +170,7 @@ public class ConnectionController : MonoBehaviour
 	public void Disconnect()
 	{
 		logger.Info("Disconnect from server");
+		StopTimeout();
 
 		// нужно для корректного сравнения с netClient.ConnectionStatus
         currentState = NetworkState.Disconnected;
@@ -265,9 +266,9 @@ public class ConnectionController : MonoBehaviour
 		}
 
 		// Every unexpected drop starts a new series of retries from zero.
+		counter = 0;
 		if (RetryConnection)
 		{
-			counter = 0;
 			DoReconnection();
 		}
 	}
@@ -321,10 +322,11 @@ public class ConnectionController : MonoBehaviour
 
 	private void StartTimeout(Action action)
 	{
-		// A running timer is only logged and its reference replaced, so the old timer still fires.
+		// A running timer is logged and stopped before its reference is replaced.
 		if (timeoutTask != null)
 		{
 			logger.Error("Task is already started");
+			TimeService.Instance.StopTask(timeoutTask);
 		}
 		// The timer length is connectTimeout seconds, 5 by default.
 		timeoutTask = TimeService.Instance.CreateScheduledAction(action, TimeSpan.FromSeconds(connectTimeout));
