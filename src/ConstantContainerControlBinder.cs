@@ -47,8 +47,13 @@ public class ConstantContainerControlBinder : MonoBehaviour, IViewFactory
 	public GameObject CreateViewItem() {
 		GameObject instance = null;
 
-        // Returns null once all slots are used, so SetParent will then throw.
+        // Returns null once all slots are used.
         instance = preprocess.GetViewItem();
+        if (instance == null)
+        {
+            Debug.LogError("No free view slot in ContainerPreprocess");
+            return null;
+        }
         
         instance.transform.SetParent(container, false);
 

@@ -232,6 +232,9 @@ namespace Gravity.DataBinding
 		{
 			foreach (var item in collection) {
 				var obj = factory.CreateViewItem ();
+				if (obj == null) {
+					continue;
+				}
 				var dc = obj.GetComponent<IDataContext> ();
 				dc.Source = item;
 				// Add throws on an item that is already a key, such as the same item listed twice.
