@@ -336,7 +336,7 @@ public class DailyMissionsViewModel : BindableMonoBehaviour
             return;
         }
 
-        this.ResumeGameAudio();
+        this.StopTimeout();
 
         // LoadData skips items that already have a command, so only newly delivered missions get
         // one.

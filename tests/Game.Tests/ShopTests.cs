@@ -145,6 +145,8 @@ namespace Game.Tests
 
             // The refresh (after an ad) draws the unfinished missions again; the claimed one stays.
             game.Run("tap DailyMissionsViewModel.RefreshCommand", "wait 1");
+            object boxes = game.GameType("MessageBoxManager").GetProperty("Instance").GetValue(null);
+            Assert.NotEqual("MaskMessageBox", boxes.GetType().GetProperty("CurrentOpenMSG").GetValue(boxes));
             Assert.Equal("count 3", game.Execute(list).Split('\n')[0]);
             Assert.Contains(Enumerable.Range(0, 3), i => game.Execute(list + "[" + i + "].ItemID") == "5" && game.Execute(list + "[" + i + "].IsGetAward") == "True");
         }
