@@ -63,8 +63,11 @@ public class DataManager
 		}
 
 		object data = LoadData(path, type);
-		// Cached on first load, so later calls never read the asset again.
-		dataDictionary.Add(path, data);
+		// Cached on first successful load, so later calls never read the asset again.
+		if (data != null)
+		{
+			dataDictionary.Add(path, data);
+		}
 		return data;
 	}
 
