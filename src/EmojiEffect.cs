@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 using UnityEngine;
@@ -222,14 +223,14 @@ public class EmojiEffect : BaseMeshEffect
 			{
 				// float.Parse throws on text the pattern allows but cannot be read as a number,
 				// such as a lone sign.
-				x = float.Parse(group.Value);
+				x = float.Parse(group.Value, CultureInfo.InvariantCulture);
 			}
 
 			var y = 0.0f;
 			group = m.Groups["offsety"];
 			if (group.Success)
 			{
-				y = float.Parse(group.Value);
+				y = float.Parse(group.Value, CultureInfo.InvariantCulture);
 			}
 
 			var tagItem = new TagItem();
