@@ -316,6 +316,8 @@ public class FadeEffectBinder : MonoBehaviour {
 			dataContext.RemoveBinding(bindings);
 		}
 
+        TriggerEvent = null;
+
         if (ClickButton != null)
         {
             ClickButton.onClick.RemoveAllListeners();
