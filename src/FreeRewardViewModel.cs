@@ -140,6 +140,7 @@ public class FreeRewardViewModel : BindableMonoBehaviour
             case "ItemState":
                 NotifyPropertyChanged("IsShowAds");
                 NotifyPropertyChanged("IsShowCountDown");
+                NotifyPropertyChanged("CanClaim");
                 break;
             case "IsViewAd":
                 NotifyPropertyChanged("IsShowAds");
