@@ -152,6 +152,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
     void ChangeToOffline()
     {
         CurrentState = State.EnterGame;
+        StopTimeout();
 
         LocalServerService.Instance.BeginGame();
         ConnectionController.Instance.DisableNetwork = true;
@@ -178,8 +179,8 @@ public class GameLogin : BindableMonoBehaviour, ITask
         CurrentState = State.CheckVersion;
         ClientNetworkService.Instance.ServerService.GetServerVersion();
 
-        // The server gets NetworkTimeout seconds to finish the version and login steps; only a
-        // successful login stops the timer.
+        // The server gets NetworkTimeout seconds to finish the version and login steps; a
+        // successful login or a switch to offline play stops the timer.
         StartTimeout(() =>
         {
             OnNetworkTimeout();
@@ -346,10 +347,11 @@ public class GameLogin : BindableMonoBehaviour, ITask
     private void StartTimeout(Action action)
     {
         logger.Info("StartTimeout");
-        // This only logs; the older timeout task is replaced without being stopped.
+        // A running timer is logged and stopped before its reference is replaced.
         if (timeoutTask != null)
         {
             logger.Error("Task is already started");
+            TimeService.Instance.StopTask(timeoutTask);
         }
         timeoutTask = TimeService.Instance.CreateScheduledAction(action, TimeSpan.FromSeconds(NetworkTimeout));
         TimeService.Instance.StartTask(timeoutTask);
