@@ -195,11 +195,12 @@ public class GamePauseMenuViewModel : BindableMonoBehaviour
         }
         else
         {
-            // Guards the analytics id with 0, but the line after reads LevelID without this check.
+            // Guards the analytics id with 0, and caches the level id only when a level node is selected.
             int levelID = GameStateManager.Instance.SelectedLevelNode != null ? GameStateManager.Instance.SelectedLevelNode.LevelID : 0;
             AnalyticsManager.Instance.FailLevel(levelID.ToString());
 
-            GameStateManager.Instance.lastCachedLevelID = GameStateManager.Instance.SelectedLevelNode.LevelID;
+            if (GameStateManager.Instance.SelectedLevelNode != null)
+                GameStateManager.Instance.lastCachedLevelID = GameStateManager.Instance.SelectedLevelNode.LevelID;
             if (GameStateManager.Instance.EndlessChapter.UnlockState == LevelUnlockState.Unlock)
             {
             }
