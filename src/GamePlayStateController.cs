@@ -2101,7 +2101,10 @@ public class GamePlayStateController : BindableMonoBehaviour
         public override void OnEnter()
         {
             // Every result path ends here, so any recording is stopped when the result is shown.
-            owner.serviceProvider.StopRecording();
+            if (owner.serviceProvider != null)
+            {
+                owner.serviceProvider.StopRecording();
+            }
         }
     }
 
