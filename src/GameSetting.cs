@@ -41,11 +41,11 @@ public class GameSetting
         get => isMute;
         set
         {
-            // Only the configured flag is written; isMute itself is never stored, and Save runs
-            // before the field changes.
+            // Stores isMute and marks the settings as configured.
+            isMute = value;
+            PlayerPrefsSetBool(MuteSound, value);
             SettingConfig = true;
             PlayerPrefs.Save();
-            isMute = value;
         }
     }
 
@@ -54,40 +54,40 @@ public class GameSetting
         get => isCloseAds;
         set
         {
-            // Kept in memory only; the four volume and push setters below do not write to
-            // PlayerPrefs either.
+            // Stored in PlayerPrefs; the volume and push setters below write theirs as well.
             isCloseAds = value;
+            PlayerPrefsSetBool(CloseAdsString, value);
         }
     }
 
     public float SoundVolume
     {
         get => soundVolume;
-        set => soundVolume = value; 
+        set { soundVolume = value; PlayerPrefs.SetFloat(SoundVolumeString, value); PlayerPrefs.Save(); }
     }
 
     public float EffectVolume
     {
         get => effectVolume;
-        set => effectVolume = value;
+        set { effectVolume = value; PlayerPrefs.SetFloat(EffectVolumeString, value); PlayerPrefs.Save(); }
     }
 
     public bool IsOpenMessagePush
     {
         get => isOpenMessagePush;
-        set => isOpenMessagePush = value;
+        set { isOpenMessagePush = value; PlayerPrefsSetBool(OpenMessagePushString, value); }
     }
 
     public bool IsOpenFriendMessage
     {
         get => isOpenFriendMessage;
-        set => isOpenFriendMessage = value;
+        set { isOpenFriendMessage = value; PlayerPrefsSetBool(OpenFriendMessageString, value); }
     }
 
     public bool IsOpenHpRestoreMessage
     {
         get => isOpenHpRestoreMessage;
-        set => isOpenHpRestoreMessage = value;
+        set { isOpenHpRestoreMessage = value; PlayerPrefsSetBool(OpenHpRestoreMessageString, value); }
     }
 
     private class Nested
@@ -119,8 +119,8 @@ public class GameSetting
         }
         else 
         {
-            // Even on first run, setting IsMute writes the configured flag, so the next start
-            // loads the stored keys instead of these defaults.
+            // On first run, setting IsMute writes the configured flag and each setter stores its
+            // default, so the next start loads these defaults from the stored keys.
             IsMute = false;
             IsCloseAds = false;
             // Default volumes are 0.7 on a slider taken as 0 to 1.

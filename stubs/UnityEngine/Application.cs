@@ -161,6 +161,11 @@ namespace UnityEngine
             Data.Ints[key] = value;
         }
 
+        public static void SetFloat(string key, float value)
+        {
+            Data.Floats[key] = value;
+        }
+
         public static void Save()
         {
             if (store != null)
