@@ -320,6 +320,8 @@ namespace Gravity.DOB
 			data = TryLoadFromJson<T>(tempPath);
 			if (data != null)
 			{
+				// restore the unreadable save file from the good backup
+				File.Copy(tempPath, path, true);
 				return data;
 			}
 
