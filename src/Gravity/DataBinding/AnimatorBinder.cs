@@ -156,6 +156,7 @@ namespace Gravity.DataBinding
 		void OnDestroy()
 		{
 			this.pendingAction = null;
+			this.TriggerEvent = null;
 
 			if (dataContext != null)
 			{
