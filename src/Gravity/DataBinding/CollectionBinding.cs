@@ -161,6 +161,11 @@ namespace Gravity.DataBinding
 			// Elements are released while itemsSource still refers to the old collection.
 			ClearCollection ();
 
+			// Collection View Remove
+			if (collectionView != null) {
+				CollectionViewSource.Instance.RemoveCollectionView (itemsSource, collectionView);
+			}
+
 			// Change
 			itemsSource = newItemsSource;
 			notifyCollection = itemsSource as INotifyCollectionChanged;
@@ -169,6 +174,11 @@ namespace Gravity.DataBinding
 				notifyCollection.CollectionChanged += OnCollectionChanged;
 			}		
 			CreateCollection ();
+
+			// Collection View Setup
+			if (collectionView != null) {
+				CollectionViewSource.Instance.AddCollectionView (itemsSource, collectionView);
+			}
 		}
 
 		// Listening Source.Path
@@ -191,6 +201,10 @@ namespace Gravity.DataBinding
 			}
 
 			IEnumerable enumerable = BindingUtility.GetPropertyValue (source, sourcePath) as IEnumerable;
+			if (enumerable == null) {
+				Unbind ();
+				return;
+			}
 			// The comparison is by reference, so raising the event for the same instance rebuilds
 			// nothing.
 			if (itemsSource != enumerable) {
