@@ -151,6 +151,11 @@ namespace Gravity.DataBinding {
                 return;
             }
             IEnumerable newItemsSource = BindingUtility.GetPropertyValue(source, sourcePath) as IEnumerable;
+            if (newItemsSource == null) {
+                Debug.LogErrorFormat("Source {0} is not IEnumerable object.", newItemsSource);
+                Unbind();
+                return;
+            }
             // An event for the same collection instance keeps the existing views.
             if (itemsSource != newItemsSource) {
                 ChangeItemsSource(newItemsSource);
@@ -177,7 +182,7 @@ namespace Gravity.DataBinding {
 
                 case NotifyCollectionChangedAction.Reset:
                     // Reset only releases the views and empties the map.
-                    ClearCollection();
+                    AsyncBindingController.Instance.RunAsync(this, () => ClearCollection());
                     break;
 
                 default:
