@@ -192,7 +192,10 @@ namespace Gravity.DataBinding
                 // Snap to full alpha and try to raise CanPlay; it only runs the command if
                 // ScaleItem has not just cleared it.
                 CanPlay = true;
-                isIgnore = false;
+                if (scaleTimer.IsEnd)
+                {
+                    isIgnore = false;
+                }
 
 
             }
@@ -206,6 +209,9 @@ namespace Gravity.DataBinding
             {
                 dataContext.RemoveBinding(bindings);
             }
+
+            BeginTriggerEvent = null;
+            IgnoreTriggerEvent = null;
         }
 
         private void CreateBinding()
