@@ -143,8 +143,8 @@ namespace Gravity
 			}
 			
 			// For example, rowStart 10, rowEnd 20 and row 15 give t = 0.5. A one-row range, where
-			// rowEnd equals rowStart, divides 0 by 0 and gives NaN.
-			float t = (float)(row - entry.rowStart) / (float)(entry.rowEnd - entry.rowStart);
+			// rowEnd equals rowStart, gives t = 0 and so the start value.
+			float t = entry.rowEnd == entry.rowStart ? 0f : (float)(row - entry.rowStart) / (float)(entry.rowEnd - entry.rowStart);
 			T res = GetInterpolatedValue(entry.startValue, entry.endValue, t);
 			return res;
 		}
