@@ -255,7 +255,7 @@ public class IntroCartoonController : MonoBehaviour, ITask
         {
             timer.Reset();
             // currentTextIndex rises on each phrase state's exit. A and B therefore take
-            // consecutive phrases, and a list with an odd count leaves B reading past the end.
+            // consecutive phrases, and a list with an odd count leaves B blank for the last pair.
             owner.content.text = owner.devidedContent[owner.currentTextIndex];
         }
 
@@ -290,7 +290,9 @@ public class IntroCartoonController : MonoBehaviour, ITask
         public override void OnEnter()
         {
             timer.Reset();
-            owner.contentB.text = owner.devidedContent[owner.currentTextIndex];
+            owner.contentB.text = owner.currentTextIndex < owner.devidedContent.Count
+                ? owner.devidedContent[owner.currentTextIndex]
+                : string.Empty;
         }
 
         public override void Update()
