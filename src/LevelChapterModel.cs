@@ -161,10 +161,9 @@ public class LevelChapterModel : BindableObject, IBookChapter
 			// A cached ID of 0 or below falls back to level 1.
 			levelID = Math.Max(1, levelID);
 			LevelData data = GameDataSet.Instance.GetLeveData(levelID);
-			var manager = GameStateManager.Instance;
-			// This uses GameStateManager's selected chapter range, not this chapter's own range,
-			// to convert the level's page ID into a 1-based page number.
-			int pageIndex = data.PageID -manager.SelectedChapterItem.PageRange.MinValue +1;
+			// This uses this chapter's own range to convert the level's page ID into a 1-based
+			// page number.
+			int pageIndex = data.PageID -PageRange.MinValue +1;
 			pageIndex = Math.Max(1, pageIndex);
 			return GetPageItemModel(pageIndex);
 		}
