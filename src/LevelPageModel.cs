@@ -293,7 +293,7 @@ public class LevelPageModel : BindableObject, IStoryPage, ICatalogItem
                 // Without an explicit selection, falls back to the newest unlocked level; with
                 // zero unlocked levels the index is clamped to 0. An empty node list would throw
                 // here.
-                int index = Mathf.Max(0, nestState.UnlockedLevels - 1);
+                int index = Mathf.Clamp(nestState.UnlockedLevels - 1, 0, levelNodeItems.Count - 1);
                 return levelNodeItems[index];
             }
 
