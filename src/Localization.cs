@@ -140,6 +140,9 @@ public class Localization
             LoadSpriteContainer();
         }
         string localizedSpriteName = GetLocalizedImageName(spriteName);
+        if (SpriteContainer == null) {
+            return null;
+        }
         return SpriteContainer.GetSprite(localizedSpriteName);
     }
 
