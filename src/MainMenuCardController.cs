@@ -547,16 +547,14 @@ public class MainMenuCardController : MonoBehaviour
                 }
                 LevelChapterModel chapterModel = GameStateManager.Instance.LevelChapterDic[owner.currentPage.NestLevelPageData.ChapterID];
                 FxColorManager.ColorConfig color = FxColorManager.Instance.GetConfig(chapterModel.FxColorKey);
-                // Without a colour config the state is left unchanged and this block runs again
-                // each frame.
-                if (color == null)
+                // Without a colour config the effect keeps its current colour.
+                if (color != null)
                 {
-                    return;
-                }
-                ParticleSystem[] ps = owner.unlockFx.GetComponentsInChildren<ParticleSystem>();
-                foreach (var p in ps)
-                {
-                    p.startColor = color.colorA;
+                    ParticleSystem[] ps = owner.unlockFx.GetComponentsInChildren<ParticleSystem>();
+                    foreach (var p in ps)
+                    {
+                        p.startColor = color.colorA;
+                    }
                 }
                 ParticleSystemPlayHelper.PlayFx(owner.unlockFx, true);
                 // Clearing newCardGot on exit lets CheckUnlockFxPlay play the unlock effect again.
