@@ -155,10 +155,11 @@ public class MapManager : MonoBehaviour
 
         if (configData == null)
         {
-            // An unknown level name leaves Resources.Load returning null, and .text then throws
-            // before the null check below.
-            var text = Resources.Load<TextAsset>(string.Format("LevelConfig/{0}", levelName)).text;
-            configData = text.FromJson<MapConfigItemJson>();
+            // An unknown level name leaves Resources.Load returning null, which leaves configData
+            // null for the check below.
+            var textAsset = Resources.Load<TextAsset>(string.Format("LevelConfig/{0}", levelName));
+            var text = textAsset != null ? textAsset.text : null;
+            configData = text != null ? text.FromJson<MapConfigItemJson>() : null;
             if (configData == null)
             {
                 Debug.LogErrorFormat("Invalid Level ID:{0}", levelID);
@@ -857,7 +858,7 @@ public class MapManager : MonoBehaviour
                     {
                         SetEnableHint(item);
                     }
-                    else
+                    else if (!IsOnAnyCharacterPath(item))
                     {
                         DisableHint(item);
                     }
@@ -867,6 +868,16 @@ public class MapManager : MonoBehaviour
     }
 
     
+
+    private bool IsOnAnyCharacterPath(BlockItem item)
+    {
+        foreach (var path in characterPathDictionary)
+        {
+            if (path.Value.Contains(item))
+                return true;
+        }
+        return false;
+    }
 
     public GameObject CreatePlayer(int row, int column, Direction preferDirection, bool isElf)
     {
