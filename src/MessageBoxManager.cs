@@ -382,7 +382,7 @@ public class MessageBoxManager : MonoBehaviour
     /// <summary>
     /// A box with no resultCallback is ignored: its panel stays open. The callback is cleared
     /// before the panel closes and before it is invoked, so a second click delivers nothing. This
-    /// path leaves msgboxNameStack and curPendingMsgBoxItem unchanged.
+    /// path closes through ClosePending, so msgboxNameStack and curPendingMsgBoxItem are updated.
     /// </summary>
     private void ClosingMessageBox(object owner, MessageBoxResult result)
     {
@@ -395,13 +395,7 @@ public class MessageBoxManager : MonoBehaviour
 
         mi.resultCallback = null;
 
-        if(useEx)
-        {
-            ScreenManagerEx.Instance.ClosePanel (mi.panel.name);
-        }else
-        {
-            ScreenManager.Instance.ClosePanel (mi.panel);
-        }
+        ClosePending (mi.panel.name, false);
         callback (result);
     }
 

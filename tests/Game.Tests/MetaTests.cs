@@ -254,7 +254,9 @@ namespace Game.Tests
             game.Run("tap ExitGameMessageBox.NoCommand");
             Assert.Equal(false, ExitBoxOpen(game));
             Assert.Equal(false, Static(game, "UnityEngine.EngineHost", "QuitRequested"));
-            PressBackUntilTheExitBoxOpens(game);
+            // The answered box has left the message box stack, so one back press asks again.
+            game.Run("key Escape");
+            Assert.Equal(true, ExitBoxOpen(game));
             game.Run("tap ExitGameMessageBox.YesCommand");
             Assert.Equal(true, Static(game, "UnityEngine.EngineHost", "QuitRequested"));
             // What the program does once the game has asked to quit.
