@@ -317,11 +317,14 @@ public class NewCollectItemViewModel : BindableMonoBehaviour
                 LevelStateMachine.Instance.ChangeState("NormalState");
             }
             EnableDummyCard = false;
+            IsTutorialMode = false;
             IsPreviewCollect = false;
             EnableContentScroll = false;
             // Called last, after all flags are reset, so the callback may open a new popup.
-            if(ExitAction != null)
-                ExitAction();
+            System.Action action = ExitAction;
+            ExitAction = null;
+            if(action != null)
+                action();
         }
     }
 
