@@ -111,7 +111,7 @@ public class ParticleClipperManager : MonoBehaviour
             clipperMaterialDictionary.Remove(pair);
         }
 
-        if (materialDictionary.ContainsKey(material))
+        if (materialDictionary.ContainsKey(material) && materialDictionary[material] == owner)
         {
             materialDictionary.Remove(material);
         }
