@@ -96,6 +96,12 @@ public class PathedTrailGuider : MonoBehaviour
 			return;
 		}
 
+		if (enableDelay)
+		{
+			enableDelay = false;
+			OnMoveEnd();
+		}
+
 		foreach (var item in colorConfigs)
 		{
 			// Every other trail is switched off; with no matching key the current moveTarget is
