@@ -11,6 +11,7 @@ using Gravity.DOB;
 /// <summary>
 /// Concrete subclass so a bool event can be serialized in the Unity inspector.
 /// </summary>
+[System.Serializable]
 public class BoolUnityEvent: UnityEvent<bool>
 {
 }
