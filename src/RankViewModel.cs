@@ -541,7 +541,7 @@ public class RankViewModel : BindableMonoBehaviour
     }
     private void BeginLoadWeeklyScores()
     {
-        if (IsLoadingWeekly)
+        if (IsLoadingWeekly || isLoading)
             return;
 
         userIDs.Clear();
