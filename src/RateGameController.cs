@@ -58,6 +58,7 @@ public class RateGameController : MonoBehaviour
 
             // The last check looks at a different page node.
             operaModel = GameStateManager.Instance.PageNodeDic[6];
+            if (operaModel == null) return;
             if (CheckAllOperaFinish(operaModel) && (currentPlayer.RateGameFlag & PopItemFlag.ReadStoryF) == 0)
             {
                 ServiceProviderManager.Instance.RateGame();
