@@ -204,8 +204,9 @@ public class RnadomGachaboxViewModel : BindableMonoBehaviour
     {
         if (result != GachaboxResult.Success)
         {
-            // On failure the selection is dropped but EnableMask stays set.
+            // On failure the selection is dropped and the mask is cleared so another card can be tapped.
             this.selectedItem = null;
+            this.EnableMask = false;
             return;
         }
 
