@@ -142,6 +142,7 @@ public class SessionController : MonoBehaviour
     private void OnDisconnected()
     {
         logger.Info("OnDisconnected");
+        StopTimeout();
         currentState = SessionState.Invalid;
 
         if (LoggedOut != null)
