@@ -25,10 +25,10 @@ public class SmartScreenBgSpriteScale : MonoBehaviour
 			Vector2 screenSize = new Vector2(targetCamera.aspect * spriteShortSide, spriteShortSide);
 			Vector2 spriteSize = target.sprite.bounds.size;
 
-			// These two ratios are reciprocals, so the larger is at least 1; a 10x5 sprite at 16:9
-			// gives 0.889 and 1.125, so it scales by 1.125.
-			float w_f_c = spriteSize.y * targetCamera.aspect / spriteSize.x;
-			float c_f_w = spriteSize.x / targetCamera.aspect / spriteSize.y;
+			// These two ratios compare screen size to sprite size per axis; the larger one makes the
+			// sprite cover the whole screen.
+			float w_f_c = screenSize.x / spriteSize.x;
+			float c_f_w = screenSize.y / spriteSize.y;
 
 			Vector2 localScale = transform.localScale;
 			localScale *= w_f_c > c_f_w ? w_f_c : c_f_w;
