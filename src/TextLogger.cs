@@ -18,6 +18,11 @@ public class TextLogger : MonoBehaviour {
         instance = null;
     }
 
+    void OnDestroy()
+    {
+        Application.logMessageReceived -= OnLogMessageReceived;
+    }
+
     public static TextLogger Instance
     {
         get
@@ -38,7 +43,7 @@ public class TextLogger : MonoBehaviour {
     void Awake()
     {
         TextLogger.instance = this;
-        // The subscription is never removed here.
+        // The subscription is removed in OnDestroy.
         Application.logMessageReceived += OnLogMessageReceived;
         Clear();
     }
