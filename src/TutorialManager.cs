@@ -284,8 +284,8 @@ public class TutorialManager : BindableMonoBehaviour {
             return false;
         }
 
-        // Throws if LoadCurrentLevelConfig has not built the list yet.
-        if(currentLevelDragConfig.Count == 0) {
+        // Returns false if LoadCurrentLevelConfig has not built the list yet.
+        if(currentLevelDragConfig == null || currentLevelDragConfig.Count == 0) {
             return false;
         }
 
