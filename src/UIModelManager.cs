@@ -85,13 +85,21 @@ public class UIModelManager : MonoBehaviour
             return;
         }
         currentPetAssetName = assetName;
-        StartCoroutine(LoadModelPrefabAsync(assetName, LoadPetSuccess));
+        StartCoroutine(LoadModelPrefabAsync(assetName, prefab => {
+            if(currentPetAssetName == assetName) {
+                LoadPetSuccess(prefab);
+            }
+        }));
     }
 
     void LoadPetSuccess(GameObject prefab)
     {
         ModelItem item = null;
         if(!modelItemDic.TryGetValue(PetModel, out item)) { 
+            return;
+        }
+        if (prefab == null) {
+            currentPetAssetName = null;
             return;
         }
         // Only one pet model lives under the PetModel root, so the previous one is destroyed
