@@ -23,12 +23,12 @@ namespace UnityEngine.UI.Extensions {
             Vector3[] w = new Vector3[4];
             if (scrollSnap._scroll_rect.viewport != null) {
                 scrollSnap._scroll_rect.viewport.GetWorldCorners (w);
-                // w[0] is the bottom-left world corner, so items are measured from the left edge,
-                // not the middle.
-                centerPosition = w[0];
+                // The midpoint of the bottom-left and top-right world corners is the middle of
+                // the viewport.
+                centerPosition = (w[0] + w[2]) * 0.5f;
             } else {
                 scrollSnap._scroll_rect.GetComponent<RectTransform> ().GetWorldCorners (w);
-                centerPosition = w[0];
+                centerPosition = (w[0] + w[2]) * 0.5f;
             }
 
             scrollSnap._scroll_rect.onValueChanged.AddListener (UpdateScroll);
