@@ -78,6 +78,7 @@ public class ParticlePlayBinder : MonoBehaviour
     {
         if(dataContext != null)
             dataContext.RemoveBinding(binding);
+        TriggerEvent = null;
     }
 
     private void CreateBinding()
