@@ -158,8 +158,7 @@ public class MapManager : MonoBehaviour
             // An unknown level name leaves Resources.Load returning null, which leaves configData
             // null for the check below.
             var textAsset = Resources.Load<TextAsset>(string.Format("LevelConfig/{0}", levelName));
-            var text = textAsset != null ? textAsset.text : null;
-            configData = text != null ? text.FromJson<MapConfigItemJson>() : null;
+            configData = textAsset != null ? textAsset.text.FromJson<MapConfigItemJson>() : null;
             if (configData == null)
             {
                 Debug.LogErrorFormat("Invalid Level ID:{0}", levelID);
