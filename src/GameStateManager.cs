@@ -522,13 +522,12 @@ public class GameStateManager
                     {
                         dailyMissionsItemModelList.Remove(itemModel);
                         dailyMissionsItemModelDic.Remove(kvp.Key);
-                    }
-                    // HaveItem is decremented for done missions so the count of claimable items
-                    // stays in step. itemModel keeps the value from the last successful lookup
-                    // when the key is missing.
-                    if (itemModel.IsDone)
-                    {
-                        HaveItem -= 1;
+                        // HaveItem is decremented for done missions so the count of claimable
+                        // items stays in step.
+                        if (itemModel.IsDone)
+                        {
+                            HaveItem -= 1;
+                        }
                     }
                 }
                 break;

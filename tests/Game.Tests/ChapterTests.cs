@@ -65,7 +65,7 @@ namespace Game.Tests
 
         // Page 2 is bought for its 20 diamonds, which opens its first level only; the page list turns back to page 1.
         // Page 1's reward is paid once, when both its levels have three stars: before, and a second time, the reward
-        // is only previewed.
+        // is only previewed, and the server refuses a second claim.
         [Fact]
         public void PagesTurnUnlockForTheirPriceAndAFullPagePaysItsRewardOnce()
         {
@@ -98,6 +98,9 @@ namespace Game.Tests
             Assert.Equal(diamonds + 20, Diamonds(game));
             game.Run("tap NewCollectItemViewModel.ExitPanelCommand", "tap LevelNodeViewModel.CurPageItem.ClaimRewardCommand", "wait 1");
             Assert.Equal("RewardPreviewMessagebox", Box(game));
+            Assert.Equal(diamonds + 20, Diamonds(game));
+            ((dynamic)ShopTests.Server(game)).ClaimLevelPageReward(1);
+            game.Run("wait 1");
             Assert.Equal(diamonds + 20, Diamonds(game));
         }
 

@@ -149,6 +149,15 @@ namespace Game.Tests
             Assert.NotEqual("MaskMessageBox", boxes.GetType().GetProperty("CurrentOpenMSG").GetValue(boxes));
             Assert.Equal("count 3", game.Execute(list).Split('\n')[0]);
             Assert.Contains(Enumerable.Range(0, 3), i => game.Execute(list + "[" + i + "].ItemID") == "5" && game.Execute(list + "[" + i + "].IsGetAward") == "True");
+
+            // A claim for a mission that is not in today's set is refused, and nothing is paid.
+            int gone = Enumerable.Range(1, 5).First(id => Enumerable.Range(0, 3).All(i => game.Execute(list + "[" + i + "].ItemID") != id.ToString()));
+            string diamonds = game.Execute("show PlayerInfo.Diamond");
+            dynamic args = Activator.CreateInstance(game.GameType("Gravity.DOB.MissionMessageArgs"));
+            args.missionIDs.Add(gone);
+            ((dynamic)Server(game)).ClaimDailyMissionReward(args);
+            game.Run("wait 1");
+            Assert.Equal(diamonds, game.Execute("show PlayerInfo.Diamond"));
         }
 
         // The box claims one activity mission: once it is claimed, no more activity points leave anything to claim.
@@ -326,12 +335,23 @@ namespace Game.Tests
             Assert.Equal("6", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
         }
 
+        // The shop-item ad slot's last allowed view still grants the item.
+        [Fact]
+        public void LastViewOfTheShopItemAdSlotStillGrantsTheItem()
+        {
+            var game = FreshGame.NewPlayer();
+            dynamic slot = ((dynamic)Field(Server(game), "state", "AdItemStates"))["RewardShopItem"];
+            slot.ViewCount = 998;
+            game.Run("tap MainMenuViewModel.ShopCommand", "tap ShopViewModel.AdHintItemList[0].BuyCommand", "wait 1");
+            Assert.Equal("4", game.Execute("show PlayerInfo.PlayerMsg.Hint"));
+        }
+
         private static string Items(FreshGame game)
         {
             return string.Join(",", new[] { "Diamond", "PlayerMsg.Hint", "PlayerMsg.Step" }.Select(p => game.Execute("show PlayerInfo." + p)));
         }
 
-        private static object Server(FreshGame game)
+        internal static object Server(FreshGame game)
         {
             return game.GameType("Gravity.DOB.LocalServerService").GetProperty("Instance").GetValue(null);
         }

@@ -434,9 +434,11 @@ namespace Gravity.DOB
                 itemState.ItemState = AdsItemSate.CountDownComplete;
             }
 
-            // The category side effects run only while views remain below PlayAdCount. The view
-            // that reaches the cap skips them and goes straight on to the generic rewards.
-            if (itemState.ViewCount < itemData.PlayAdCount)
+            // The avatar side effects run only while views remain below PlayAdCount: the view that
+            // reaches the cap skips them and goes straight on to the generic rewards. The shop-item,
+            // free-challenge and credits effects run on every view, the last one included.
+            if (itemState.ViewCount < itemData.PlayAdCount || category == AdCategory.RewardShopItem
+                || category == AdCategory.FreeChallenge || category == AdCategory.CreditsReward)
             {
                 switch (category)
                 {
@@ -902,6 +904,7 @@ namespace Gravity.DOB
                     {
                         return;
                     }
+                    Spend(itemPayment.Currency, itemPayment.Price);
                     break;
                 default:
                     clientService.RaiseReplyOpenGachaboxEvent(GachaboxResult.InvalidGachaboxType, null);
@@ -1282,8 +1285,8 @@ namespace Gravity.DOB
                     cardData = GameDataSet.Instance.GetCardItemData(cardAssetName);
                     string fragmentAssetID = cardData.UnlockCardInfo.ItemID;
                     FragmentItemData fragmentItemData = GameDataSet.Instance.GetFragmentItemData(fragmentAssetID);
-                    this.AddFragmentItem(fragmentItemData);
                     this.GetCollectFragmentCountForAchievement(fragmentAssetID,levelData);
+                    this.AddFragmentItem(fragmentItemData);
                 }
 
                 LevelState levelState = state.GetLevelState(startedStoryLevelID);
@@ -1303,8 +1306,8 @@ namespace Gravity.DOB
                     {
                         // addCount is the improvement, not the full count. A best of 2 and a new
                         // count of 5 adds 3 cards.
-                        this.AddCardItem(cardData, addCount);
                         this.GetCardCountForAchievement(cardData, levelData);
+                        this.AddCardItem(cardData, addCount);
                     }
                 }
                 this.AddStarNumberRewards(starNumber, levelState, levelData, message, ref replyMessage);
@@ -1536,6 +1539,11 @@ namespace Gravity.DOB
                 return;
             }
             if (pageState.UnlockState == PageUnlockState.Lock)
+            {
+                clientService.RaiseReplyClaimLevelPageRewardEvent(LevelResult.ALreadyUnlockPage);
+                return;
+            }
+            if (pageState.ClaimFlag)
             {
                 clientService.RaiseReplyClaimLevelPageRewardEvent(LevelResult.ALreadyUnlockPage);
                 return;
@@ -2610,8 +2618,8 @@ namespace Gravity.DOB
 
         private void GetCardCountForAchievement(CardItemData cardData, LevelData levelData)
         {
-            // This runs after AddCardItem, so a card already in the inventory here does not count
-            // as a new collection.
+            // This runs before AddCardItem, so only a card not yet in the inventory counts as a new
+            // collection.
             if (!inventory.CardItems.ContainsKey(cardData.ItemID))
             {
                 if (levelData.ChapterID == 1)
@@ -2631,8 +2639,7 @@ namespace Gravity.DOB
 
         private void GetCollectFragmentCountForAchievement(string assetID, LevelData levelData)
         {
-            // This runs after AddFragmentItem, so the check only counts fragments that were
-            // already present.
+            // This runs before AddFragmentItem, so only a fragment not yet held counts.
             if(!inventory.FragmentItems.ContainsKey(assetID))
             {
                 objectiveManager.PostEvent(KPIType.CollectFragmentCount, 1);
@@ -2949,9 +2956,9 @@ namespace Gravity.DOB
             }
             foreach (var item in args.missionIDs)
             {
-                // The indexer throws for an ID that is not present, so the null check below only
-                // catches a stored null value.
-                MissionMessage missionMsg = state.DailyMissions[item];
+                // An ID that is not present, such as one refreshed away, gives null and is refused.
+                MissionMessage missionMsg = null;
+                state.DailyMissions.TryGetValue(item, out missionMsg);
                 if (missionMsg == null)
                 {
                     clientService.RaiseReplyClaimDailyMissionRewardEvent(
