@@ -1538,12 +1538,7 @@ namespace Gravity.DOB
                 clientService.RaiseReplyClaimLevelPageRewardEvent(LevelResult.InvalidPageID);
                 return;
             }
-            if (pageState.UnlockState == PageUnlockState.Lock)
-            {
-                clientService.RaiseReplyClaimLevelPageRewardEvent(LevelResult.ALreadyUnlockPage);
-                return;
-            }
-            if (pageState.ClaimFlag)
+            if (pageState.UnlockState == PageUnlockState.Lock || pageState.ClaimFlag)
             {
                 clientService.RaiseReplyClaimLevelPageRewardEvent(LevelResult.ALreadyUnlockPage);
                 return;
